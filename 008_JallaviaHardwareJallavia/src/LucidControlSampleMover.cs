@@ -48,7 +48,7 @@ public class LucidControlSampleMover : BaseConveyor
     
     private void SetIo(byte channel, double valueToSet)
     {
-        IoReturn ret = IoReturn.Failed;
+        IoReturn ret = IoReturn.IO_RETURN_ERR_INTERNAL;
         // On every call the device is fetched from a shared holder, keyed by port and digital
         // flag.
         var dev = LucidControlDeviceHolder.Instance.GetDevice(_comport, _isDigital);
@@ -69,7 +69,7 @@ public class LucidControlSampleMover : BaseConveyor
 
         // A device that is neither AO nor DO leaves ret at Failed, so the warning is logged.
         // Failures never throw.
-        if (ret != IoReturn.Success)
+        if (ret != IoReturn.IO_RETURN_OK)
             Logger.Warn($"Failed to set analog output value: {valueToSet} - state: {ret.ToString()}");
         }
 
@@ -92,7 +92,7 @@ public class LucidControlSampleMover : BaseConveyor
             throw new ArgumentException("Failed to open connection to device: PORT=" + _comport + " MODEL=AO4");
         }
 
-        if (dev.Identify() == IoReturn.Success)
+        if (dev.Identify(0) == IoReturn.IO_RETURN_OK)
         {
             _isCurrent = dev.GetDeviceTypeGeneral() is 0x1100 or 0x1101;
 

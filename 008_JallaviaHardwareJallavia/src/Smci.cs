@@ -138,6 +138,8 @@ public abstract class Smci : MotorDriver
                 throw CreateMotorException("Set steps returned false");
             }
 
+            // A Stop or Dispose made while no move ran must not end this move's wait.
+            _resetEvent.Reset();
             if (!Motor.StartTravelProfile()) {
                 throw new Exception("Could not start travel profile");
             }
