@@ -9,6 +9,11 @@ using Stubs.Pty;
 
 namespace Stubs.LucidControlModule;
 
+/// <summary>
+/// In-process use, e.g. for a driver on a serial port:
+/// <c>using var module = new SimulatedModule("AO4", 0x1100).AttachSerial("COM21");</c>; afterwards
+/// <c>module.GetValue(1)</c> is what the driver last set on channel 1 (A for a current type, V otherwise, 0/1 on a DO).
+/// </summary>
 public sealed class SimulatedModule : IDisposable
 {
     private enum Kind { DI, DO, AI, AO, RI, DIDO }
@@ -216,7 +221,7 @@ public sealed class SimulatedModule : IDisposable
     }
 
     /// <summary>One request frame in, one reply out: status, length, payload (a device error is 2 bytes).</summary>
-    public byte[] Handle(byte[] frame)
+    private byte[] Handle(byte[] frame)
     {
         bool extended = frame[0] is 0x42 or 0x48 && (frame[1] & 0x80) != 0;
         int header = extended ? 5 : 4;
