@@ -13,6 +13,14 @@ public sealed class PseudoTerminal : IDisposable
     [DllImport("libc", SetLastError = true)] private static extern nint write(int fd, byte[] buffer, nint count);
     [DllImport("libc")] private static extern int close(int fd);
     [DllImport("libc")] private static extern int poll([In, Out] PollFd[] fds, uint count, int timeoutMs);
+    [DllImport("libc")] private static extern int ioctl(int fd, nuint request, out int value);
+    [DllImport("libc")] private static extern int tcgetattr(int fd, byte[] termios);
+    [DllImport("libc")] private static extern int tcsetattr(int fd, int when, byte[] termios);
+    [DllImport("libc")] private static extern uint cfgetospeed(byte[] termios);
+    [DllImport("libc")] private static extern int cfsetspeed(byte[] termios, uint speed);
+
+    private const nuint TiocGetExclusive = 0x80045440;
+    private const uint B50 = 1;
 
     [StructLayout(LayoutKind.Sequential)]
     private struct PollFd { public int Fd; public short Events; public short Revents; }
@@ -42,8 +50,10 @@ public sealed class PseudoTerminal : IDisposable
     {
         var buffer = new byte[4096];
         var fds = new[] { new PollFd { Fd = _master, Events = 1 } };
+        var termios = new byte[64];
         while (!_stop)
         {
+            ReleaseSettings(termios);
             fds[0].Revents = 0;
             if (poll(fds, 1, 100) <= 0 || (fds[0].Revents & 1) == 0)
             {
@@ -55,6 +65,19 @@ public sealed class PseudoTerminal : IDisposable
             var reply = onData(buffer[..n]);
             if (reply is { Length: > 0 }) Write(reply);
         }
+    }
+
+    /// <summary>
+    /// A pty keeps the line settings of the last driver that opened it, and takes no data bits or parity: a driver
+    /// reopening it with 7E1 then changes nothing, which .NET's SerialPort reports as an invalid setting. Once no
+    /// driver holds the port (SerialPort holds it exclusively while open), the speed is set back to 50 baud.
+    /// </summary>
+    private void ReleaseSettings(byte[] termios)
+    {
+        if (ioctl(_slave, TiocGetExclusive, out var exclusive) != 0 || exclusive != 0 || tcgetattr(_slave, termios) != 0 || cfgetospeed(termios) == B50)
+            return;
+        cfsetspeed(termios, B50);
+        tcsetattr(_slave, 0, termios);
     }
 
     public void Write(byte[] data) => write(_master, data, data.Length);
