@@ -300,8 +300,8 @@ namespace Jallavia.Hardware.PhotonFocus
 
         /// <summary>
         /// Rebuilds the wavelength list and the derived band data. A null mask keeps the previous
-        /// selection, or selects everything on the first call. A non-null mask is indexed in the
-        /// same order as AllWaveLengthsList.
+        /// selection, or selects everything on the first call. A non-null mask is indexed by camera
+        /// row, the reverse of AllWaveLengthsList.
         /// </summary>
         private void UpdateWaveLengthsInUse(IReadOnlyList<bool> bandsInUse)
         {
@@ -321,7 +321,7 @@ namespace Jallavia.Hardware.PhotonFocus
             if (bandsInUse != null)
             {
                 _waveLengthsInUse = AllWaveLengthsList
-                    .Where((_, i) => bandsInUse[i])
+                    .Where((_, i) => bandsInUse[bandsInUse.Count - 1 - i])
                     .ToArray();
             }
             else if (_waveLengthsInUse == null)
@@ -407,8 +407,8 @@ namespace Jallavia.Hardware.PhotonFocus
 
         /// <summary>
         /// Every consecutive group of inc bands must be either all on or all off. For example, with
-        /// inc 4, 1111 0000 1111 passes but 1110 0000 fails. The number of groups is also checked
-        /// against the chunk limit. Selecting all bands skips both checks.
+        /// inc 4, 1111 0000 1111 passes but 1110 0000 fails. The number of selected segments is also
+        /// checked against the chunk limit. Selecting all bands skips both checks.
         /// </summary>
         private void ValidateSpectralRoi(bool[] bands)
         {
@@ -427,7 +427,7 @@ namespace Jallavia.Hardware.PhotonFocus
             {
                 throw new ArgumentException("Band selection not valid!");
             }
-            if (groupsInc.Length > Lib.GetMaxNumberOfMRoiChunks())
+            if (bands.Where((x, i) => x && (i == 0 || !bands[i - 1])).Count() > Lib.GetMaxNumberOfMRoiChunks())
             {
                 throw new ArgumentException("To many spectral roi segments");
             }
