@@ -296,6 +296,7 @@ namespace Jallavia.Hardware.PhotonFocus
             Lib.MRoiEnabled = false;
             Lib.Height = height;
             Lib.OffsetY = offY;
+            UpdateWaveLengthsInUse(Enumerable.Range(0, Lib.HeightMax).Select(i => i >= offY && i < offY + height).ToArray());
         }
 
         /// <summary>
@@ -485,9 +486,9 @@ namespace Jallavia.Hardware.PhotonFocus
                 }
             }
             // disable the rest just in case it was enabled earlier
-            while (chunkIndex++ < Lib.MRoiIndexMax)
+            while (chunkIndex <= Lib.MRoiIndexMax)
             {
-                Lib.SetSpectralRoiAtIndex(chunkIndex, 0, 0);
+                Lib.SetSpectralRoiAtIndex(chunkIndex++, 0, 0);
             }
             Lib.MRoiEnabled = true;
         }
