@@ -1,4 +1,4 @@
-using Jallavia.Hardware.Device.Devices.Cameras.Camera;
+using static Jallavia.Hardware.Device.Devices.Cameras.Camera;
 
 namespace Jallavia.Hardware.IDS
 {

@@ -3,7 +3,7 @@ using System.Linq;
 using NLog;
 using Jallavia.Breeze.Api.ErrorHandling;
 using Jallavia.Hardware.Device.Devices.Cameras;
-using Jallavia.Hardware.Device.Devices.Cameras.Camera;
+using static Jallavia.Hardware.Device.Devices.Cameras.Camera;
 using Jallavia.Hardware.Device.Devices.Cameras.IDS;
 using Jallavia.Hardware.Device.Devices.Cameras.IDSApi;
 using peak.core;
