@@ -747,6 +747,11 @@ namespace Jallavia.Breeze.Client.Core
 
         public class RuntimeException : Exception
         {
+            public RuntimeException(RuntimeEvent runtimeEvent) : base(runtimeEvent?.ToString())
+            {
+                RuntimeEvent = runtimeEvent;
+            }
+
             public RuntimeEvent RuntimeEvent { get; }
         }
         

@@ -1,0 +1,8 @@
+namespace Jallavia.Breeze.Client.Core
+{
+    public enum PredictionMode
+    {
+        Normal,
+        ObjectToPixelsPipeline
+    }
+}
