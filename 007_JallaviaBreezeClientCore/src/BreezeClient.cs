@@ -774,6 +774,7 @@ namespace Jallavia.Breeze.Client.Core
             switch (streamType)
             {
                 case (byte) StreamType.RawPixelLine:
+                case (byte) StreamType.RgbPixelLine:
                     _onRawLine?.Invoke(new RawLine(frameNumber, time, metaData, dataBody));
 
                     break;
@@ -789,7 +790,6 @@ namespace Jallavia.Breeze.Client.Core
                     // branch on the event name.
                     throw new RuntimeEventException(message);
                 default:
-                    // RgbPixelLine (3) also ends up here.
                     throw new Exception("Please handle stream type");
             }
         }
