@@ -151,7 +151,7 @@ public class BreezeClientTests : IDisposable
         var objects = new ConcurrentQueue<PredictionObject>();
         _client.StartPredict(predictions.Enqueue, objects.Enqueue);
         Assert.True(_client.IsServerPredicting());
-        Wait(() => objects.Count >= 2);
+        Wait(() => objects.Count >= 2 && predictions.Any(p => p.FrameNumber == 30));
         Assert.StartsWith("Stopped at line", _client.StopPredict());
         Assert.Equal(Status.RuntimeState.Idle, _client.GetStatus().State);
 
