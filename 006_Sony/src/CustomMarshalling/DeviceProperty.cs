@@ -1,5 +1,5 @@
 using Sony;
-using Sony.SCRSDK;
+using static Sony.SCRSDK;
 using System.Runtime.InteropServices.Marshalling;
 
 namespace CustomMarshalling {

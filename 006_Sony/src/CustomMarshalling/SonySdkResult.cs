@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Runtime.InteropServices.Marshalling;
-using Sony.SCRSDK;
+using static Sony.SCRSDK;
 using System.Runtime.CompilerServices;
 
 namespace CustomMarshalling {

@@ -2,7 +2,7 @@ using NLog;
 using Jallavia.Hardware.Device.Util;
 using System;
 using static Sony.CameraEvents;
-using Sony.SCRSDK;
+using static Sony.SCRSDK;
 
 namespace Sony
 {

@@ -19,14 +19,14 @@ internal static partial class RawSonySdk
     /// </summary>
     [System.Runtime.InteropServices.LibraryImportAttribute("SonyCameraRemoteSdkWrapper", EntryPoint = "sony_camera_remote_sdk_get_sdk_version")]
     internal static unsafe partial void GetSdkVersion(
-        [System.Runtime.InteropServices.MarshalUsingAttribute(typeof(CustomMarshalling.CStringOutParameterMarshaller))]ref CustomMarshalling.CStringOutParameter version);
+        [System.Runtime.InteropServices.Marshalling.MarshalUsingAttribute(typeof(CustomMarshalling.CStringOutParameterMarshaller))]ref CustomMarshalling.CStringOutParameter version);
 
 
     /// <summary>
     /// Calls sony_camera_remote_sdk_init
     /// </summary>
     [System.Runtime.InteropServices.LibraryImportAttribute("SonyCameraRemoteSdkWrapper", EntryPoint = "sony_camera_remote_sdk_init")]
-    [return: System.Runtime.InteropServices.MarshalUsingAttribute(typeof(CustomMarshalling.SonySdkResultMarshaller))]
+    [return: System.Runtime.InteropServices.Marshalling.MarshalUsingAttribute(typeof(CustomMarshalling.SonySdkResultMarshaller))]
     internal static partial CustomMarshalling.SonySdkResult Init
 ();
 
@@ -36,7 +36,7 @@ internal static partial class RawSonySdk
     /// Calls sony_camera_remote_sdk_enumerate_available_devices_begin
     /// </summary>
     [System.Runtime.InteropServices.LibraryImportAttribute("SonyCameraRemoteSdkWrapper", EntryPoint = "sony_camera_remote_sdk_enumerate_available_devices_begin")]
-    [return: System.Runtime.InteropServices.MarshalUsingAttribute(typeof(CustomMarshalling.SonySdkResultMarshaller))]
+    [return: System.Runtime.InteropServices.Marshalling.MarshalUsingAttribute(typeof(CustomMarshalling.SonySdkResultMarshaller))]
     internal static unsafe partial CustomMarshalling.SonySdkResult EnumerateAvailableDevicesBegin(
         ref nint iterationContext,
         ref int nDevices);
@@ -47,13 +47,13 @@ internal static partial class RawSonySdk
     /// Calls sony_camera_remote_sdk_enumerate_available_devices_get
     /// </summary>
     [System.Runtime.InteropServices.LibraryImportAttribute("SonyCameraRemoteSdkWrapper", EntryPoint = "sony_camera_remote_sdk_enumerate_available_devices_get")]
-    [return: System.Runtime.InteropServices.MarshalUsingAttribute(typeof(CustomMarshalling.SonySdkResultMarshaller))]
+    [return: System.Runtime.InteropServices.Marshalling.MarshalUsingAttribute(typeof(CustomMarshalling.SonySdkResultMarshaller))]
     internal static unsafe partial CustomMarshalling.SonySdkResult EnumerateAvailableDevicesGet(
         nint context,
         int index,
-        [System.Runtime.InteropServices.MarshalUsingAttribute(typeof(CustomMarshalling.CStringOutParameterMarshaller))] ref CustomMarshalling.CStringOutParameter id,
-        [System.Runtime.InteropServices.MarshalUsingAttribute(typeof(CustomMarshalling.CStringOutParameterMarshaller))] ref CustomMarshalling.CStringOutParameter model,
-        [System.Runtime.InteropServices.MarshalUsingAttribute(typeof(CustomMarshalling.CStringOutParameterMarshaller))] ref CustomMarshalling.CStringOutParameter connectionType);
+        [System.Runtime.InteropServices.Marshalling.MarshalUsingAttribute(typeof(CustomMarshalling.CStringOutParameterMarshaller))] ref CustomMarshalling.CStringOutParameter id,
+        [System.Runtime.InteropServices.Marshalling.MarshalUsingAttribute(typeof(CustomMarshalling.CStringOutParameterMarshaller))] ref CustomMarshalling.CStringOutParameter model,
+        [System.Runtime.InteropServices.Marshalling.MarshalUsingAttribute(typeof(CustomMarshalling.CStringOutParameterMarshaller))] ref CustomMarshalling.CStringOutParameter connectionType);
 
     /// <summary>
     /// Calls sony_camera_remote_sdk_enumerate_available_devices_end
@@ -67,13 +67,13 @@ internal static partial class RawSonySdk
     /// </summary>
     [System.Runtime.InteropServices.LibraryImportAttribute("SonyCameraRemoteSdkWrapper", EntryPoint = "sony_camera_remote_sdk_create_camera")]
     internal static partial nint CreateCamera(
-        [System.Runtime.InteropServices.MarshalUsingAttribute(typeof(CameraCallbackFunctionsMarshaller))] CameraEvents.CameraCallbackFunctions cameraCallbackFunctions);
+        [System.Runtime.InteropServices.Marshalling.MarshalUsingAttribute(typeof(CameraCallbackFunctionsMarshaller))] CameraEvents.CameraCallbackFunctions cameraCallbackFunctions);
 
     /// <summary>
     /// Calls sony_camera_remote_sdk_connect_camera
     /// </summary>
     [System.Runtime.InteropServices.LibraryImportAttribute("SonyCameraRemoteSdkWrapper", EntryPoint = "sony_camera_remote_sdk_connect_camera")]
-    [return: System.Runtime.InteropServices.MarshalUsingAttribute(typeof(CustomMarshalling.SonySdkResultMarshaller))]
+    [return: System.Runtime.InteropServices.Marshalling.MarshalUsingAttribute(typeof(CustomMarshalling.SonySdkResultMarshaller))]
     internal static partial CustomMarshalling.SonySdkResult ConnectCamera(
         nint pEnumerationContext,
         int index,
@@ -83,7 +83,7 @@ internal static partial class RawSonySdk
     /// Calls sony_camera_remote_sdk_disconnect_camera
     /// </summary>
     [System.Runtime.InteropServices.LibraryImportAttribute("SonyCameraRemoteSdkWrapper", EntryPoint = "sony_camera_remote_sdk_disconnect_camera")]
-    [return: System.Runtime.InteropServices.MarshalUsingAttribute(typeof(CustomMarshalling.SonySdkResultMarshaller))]
+    [return: System.Runtime.InteropServices.Marshalling.MarshalUsingAttribute(typeof(CustomMarshalling.SonySdkResultMarshaller))]
     internal static partial CustomMarshalling.SonySdkResult DisconnectCamera(
         nint pCamera);
 
@@ -91,7 +91,7 @@ internal static partial class RawSonySdk
     /// Calls sony_camera_remote_sdk_release_camera
     /// </summary>
     [System.Runtime.InteropServices.LibraryImportAttribute("SonyCameraRemoteSdkWrapper", EntryPoint = "sony_camera_remote_sdk_release_camera")]
-    [return: System.Runtime.InteropServices.MarshalUsingAttribute(typeof(CustomMarshalling.SonySdkResultMarshaller))]
+    [return: System.Runtime.InteropServices.Marshalling.MarshalUsingAttribute(typeof(CustomMarshalling.SonySdkResultMarshaller))]
     internal static partial CustomMarshalling.SonySdkResult ReleaseCamera(
         nint pCamera);
 
@@ -106,7 +106,7 @@ internal static partial class RawSonySdk
     /// Calls sony_camera_remote_sdk_set_save_info
     /// </summary>
     [System.Runtime.InteropServices.LibraryImportAttribute("SonyCameraRemoteSdkWrapper", EntryPoint = "sony_camera_remote_sdk_set_save_info")]
-    [return: System.Runtime.InteropServices.MarshalUsingAttribute(typeof(CustomMarshalling.SonySdkResultMarshaller))]
+    [return: System.Runtime.InteropServices.Marshalling.MarshalUsingAttribute(typeof(CustomMarshalling.SonySdkResultMarshaller))]
     internal static unsafe partial CustomMarshalling.SonySdkResult SetSaveInfo(
         nint pCamera,
         [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.LPWStr)] string? saveToFolder,
@@ -117,12 +117,12 @@ internal static partial class RawSonySdk
     /// Calls sony_camera_remote_sdk_get_device_properties
     /// </summary>
     [System.Runtime.InteropServices.LibraryImportAttribute("SonyCameraRemoteSdkWrapper", EntryPoint = "sony_camera_remote_sdk_get_device_properties")]
-    [return: System.Runtime.InteropServices.MarshalUsingAttribute(typeof(CustomMarshalling.SonySdkResultMarshaller))]
+    [return: System.Runtime.InteropServices.Marshalling.MarshalUsingAttribute(typeof(CustomMarshalling.SonySdkResultMarshaller))]
     internal static unsafe partial CustomMarshalling.SonySdkResult GetDeviceProperties(
         nint pCamera,
         SCRSDK.CrDevicePropertyCode[] queriedProperties,
         int nQueriedProperties,
-        [System.Runtime.InteropServices.MarshalUsingAttribute(typeof(CustomMarshalling.DevicePropertyMarshaller.PopulateUnmanagedContents), CountElementName = nameof(propertiesOutSize))] SCRSDK.CrDeviceProperty[] propertiesOut,
+        [System.Runtime.InteropServices.In, System.Runtime.InteropServices.Out] [System.Runtime.InteropServices.Marshalling.MarshalUsingAttribute(CountElementName = nameof(propertiesOutSize))] CustomMarshalling.DeviceProperty[] propertiesOut,
         int propertiesOutSize,
         ref int nPropertiesOut);
 
@@ -130,7 +130,7 @@ internal static partial class RawSonySdk
     /// Calls sony_camera_remote_sdk_set_device_property
     /// </summary>
     [System.Runtime.InteropServices.LibraryImportAttribute("SonyCameraRemoteSdkWrapper", EntryPoint = "sony_camera_remote_sdk_set_device_property")]
-    [return: System.Runtime.InteropServices.MarshalUsingAttribute(typeof(CustomMarshalling.SonySdkResultMarshaller))]
+    [return: System.Runtime.InteropServices.Marshalling.MarshalUsingAttribute(typeof(CustomMarshalling.SonySdkResultMarshaller))]
     internal static partial CustomMarshalling.SonySdkResult SetDeviceProperty(
         nint pCamera,
         uint code,
@@ -141,7 +141,7 @@ internal static partial class RawSonySdk
     /// Calls sony_camera_remote_sdk_get_device_setting
     /// </summary>
     [System.Runtime.InteropServices.LibraryImportAttribute("SonyCameraRemoteSdkWrapper", EntryPoint = "sony_camera_remote_sdk_get_device_setting")]
-    [return: System.Runtime.InteropServices.MarshalUsingAttribute(typeof(CustomMarshalling.SonySdkResultMarshaller))]
+    [return: System.Runtime.InteropServices.Marshalling.MarshalUsingAttribute(typeof(CustomMarshalling.SonySdkResultMarshaller))]
     internal static unsafe partial CustomMarshalling.SonySdkResult GetDeviceSetting(
         nint pCamera,
         SCRSDK.SettingKey settingKey,
@@ -151,7 +151,7 @@ internal static partial class RawSonySdk
     /// Calls sony_camera_remote_sdk_set_device_setting
     /// </summary>
     [System.Runtime.InteropServices.LibraryImportAttribute("SonyCameraRemoteSdkWrapper", EntryPoint = "sony_camera_remote_sdk_set_device_setting")]
-    [return: System.Runtime.InteropServices.MarshalUsingAttribute(typeof(CustomMarshalling.SonySdkResultMarshaller))]
+    [return: System.Runtime.InteropServices.Marshalling.MarshalUsingAttribute(typeof(CustomMarshalling.SonySdkResultMarshaller))]
     internal static partial CustomMarshalling.SonySdkResult SetDeviceSetting(
         nint pCamera,
         SCRSDK.SettingKey settingKey,
@@ -161,7 +161,7 @@ internal static partial class RawSonySdk
     /// Calls sony_camera_remote_sdk_shutter_button_down
     /// </summary>
     [System.Runtime.InteropServices.LibraryImportAttribute("SonyCameraRemoteSdkWrapper", EntryPoint = "sony_camera_remote_sdk_shutter_button_down")]
-    [return: System.Runtime.InteropServices.MarshalUsingAttribute(typeof(CustomMarshalling.SonySdkResultMarshaller))]
+    [return: System.Runtime.InteropServices.Marshalling.MarshalUsingAttribute(typeof(CustomMarshalling.SonySdkResultMarshaller))]
     internal static partial CustomMarshalling.SonySdkResult ShutterButtonDown(
         nint pCamera);
 
@@ -169,7 +169,7 @@ internal static partial class RawSonySdk
     /// Calls sony_camera_remote_sdk_shutter_button_up
     /// </summary>
     [System.Runtime.InteropServices.LibraryImportAttribute("SonyCameraRemoteSdkWrapper", EntryPoint = "sony_camera_remote_sdk_shutter_button_up")]
-    [return: System.Runtime.InteropServices.MarshalUsingAttribute(typeof(CustomMarshalling.SonySdkResultMarshaller))]
+    [return: System.Runtime.InteropServices.Marshalling.MarshalUsingAttribute(typeof(CustomMarshalling.SonySdkResultMarshaller))]
     internal static partial CustomMarshalling.SonySdkResult ShutterButtonUp(
         nint pCamera);
 
@@ -177,7 +177,7 @@ internal static partial class RawSonySdk
     /// Calls sony_camera_remote_sdk_download_settings_file
     /// </summary>
     [System.Runtime.InteropServices.LibraryImportAttribute("SonyCameraRemoteSdkWrapper", EntryPoint = "sony_camera_remote_sdk_download_settings_file")]
-    [return: System.Runtime.InteropServices.MarshalUsingAttribute(typeof(CustomMarshalling.SonySdkResultMarshaller))]
+    [return: System.Runtime.InteropServices.Marshalling.MarshalUsingAttribute(typeof(CustomMarshalling.SonySdkResultMarshaller))]
     internal static unsafe partial CustomMarshalling.SonySdkResult DownloadSettingsFile(
         nint pCamera,
         [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.LPWStr)] string? folder,
@@ -187,7 +187,7 @@ internal static partial class RawSonySdk
     /// Calls sony_camera_remote_sdk_upload_settings_file
     /// </summary>
     [System.Runtime.InteropServices.LibraryImportAttribute("SonyCameraRemoteSdkWrapper", EntryPoint = "sony_camera_remote_sdk_upload_settings_file")]
-    [return: System.Runtime.InteropServices.MarshalUsingAttribute(typeof(CustomMarshalling.SonySdkResultMarshaller))]
+    [return: System.Runtime.InteropServices.Marshalling.MarshalUsingAttribute(typeof(CustomMarshalling.SonySdkResultMarshaller))]
     internal static unsafe partial CustomMarshalling.SonySdkResult UploadSettingsFile(
         nint pCamera,
         [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.LPWStr)] string? fullFilePath);

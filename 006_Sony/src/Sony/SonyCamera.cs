@@ -10,7 +10,7 @@ using Jallavia.Hardware.Device.Util;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.Runtime.InteropServices;
-using static Sony.CustomMarshalling;
+using CustomMarshalling;
 using Logger = NLog.Logger;
 
 namespace Sony

@@ -1,5 +1,5 @@
 using System.Runtime.InteropServices;
-using static Sony.CustomMarshalling;
+using CustomMarshalling;
 
 namespace Sony
 {

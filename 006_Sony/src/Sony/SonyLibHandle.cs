@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Management.Automation;
 using System.Threading;
-using static SCRSDK.CrDevicePropertyCode;
-using static SCRSDK.CrError;
+using static Sony.SCRSDK.CrDevicePropertyCode;
+using static Sony.SCRSDK.CrError;
 
 namespace Sony
 {
