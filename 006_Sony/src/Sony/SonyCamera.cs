@@ -296,7 +296,7 @@ namespace Sony
             {
                 string curDir = Directory.GetCurrentDirectory();
                 string newPath = Path.Join(_pictureStorageFolder, "dummy_sony_picture.jpg");
-                File.Copy(curDir + "\\TestImages\\CAPTURED_IMAGE_00001.JPG", newPath, overwrite: true);
+                File.Copy(Path.Join(curDir, "TestImages", "CAPTURED_IMAGE_00001.JPG"), newPath, overwrite: true);
                 HasDownloadedImage = true;
                 LastDownloadedImageFilePath = newPath;
                 return;
