@@ -86,18 +86,21 @@ public class SonyCameraTests : IDisposable
     }
 
     [Fact]
-    public void InitializeConnectsBySerialTurnsLiveViewOffAndDownloadsSettings()
+    public void InitializeConnectsBySerialTurnsLiveViewOffAndDownloadsSettingsAndDisposeDisconnects()
     {
         SetNativeEnvironment("SONY_STANDIN_CAMERAS", "D20000FF|Other|USB;D10A1B2C3|StandInCam|USB", 1);
+        SCRSDK.CrError? disconnected = null;
         using (var camera = Connected())
         {
             Assert.True(camera.ArePropertiesReady);
+            Assert.Single(GlobalCameraEvents.Events).Value.OnDisconnected += (sender, e) => disconnected = e.Error;
             Assert.StartsWith(Path.Join(_home, ".Jallavia", "Breeze", "Sony", "SonyCameraSettings", "DOWNLOADED_SETTINGS_"), camera.LastDownloadedSettingsFilePath);
             Assert.Contains("2 2 100", File.ReadAllLines(camera.LastDownloadedSettingsFilePath));
             using var lib = SonyLibHandle.OpenLibHandle();
             var pointer = Assert.Single(GlobalCameraEvents.Events).Key;
             Assert.Equal(SCRSDK.CrDeviceSetting.CrDeviceSetting_Disable, lib.Lib.GetDeviceSetting(pointer, SCRSDK.SettingKey.Setting_Key_EnableLiveView));
         }
+        Assert.Equal(SCRSDK.CrError.CrError_None, disconnected);
     }
 
     [Fact]
