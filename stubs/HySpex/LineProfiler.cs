@@ -136,7 +136,8 @@ public sealed class Profiler3D
         for (var wait = 0; wait < 5; wait++)
         {
             var travel = trigger.RawPosition - _armedAt;
-            var steps = (long)Math.Floor(Math.Abs(travel) / _triggerStep + 1e-9);
+            // The tolerance absorbs the float rounding of positions sent in millimetres.
+            var steps = (long)Math.Floor(Math.Abs(travel) / _triggerStep + 1e-4);
             if (steps > _lines)
             {
                 _lines++;
