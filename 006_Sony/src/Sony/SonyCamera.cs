@@ -10,7 +10,7 @@ using Jallavia.Hardware.Device.Util;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.Runtime.InteropServices;
-using static Sony.CustomMarshalling;
+using CustomMarshalling;
 using Logger = NLog.Logger;
 
 namespace Sony
@@ -296,7 +296,7 @@ namespace Sony
             {
                 string curDir = Directory.GetCurrentDirectory();
                 string newPath = Path.Join(_pictureStorageFolder, "dummy_sony_picture.jpg");
-                File.Copy(curDir + "\\TestImages\\CAPTURED_IMAGE_00001.JPG", newPath, overwrite: true);
+                File.Copy(Path.Join(curDir, "TestImages", "CAPTURED_IMAGE_00001.JPG"), newPath, overwrite: true);
                 HasDownloadedImage = true;
                 LastDownloadedImageFilePath = newPath;
                 return;

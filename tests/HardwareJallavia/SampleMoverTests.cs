@@ -5,7 +5,7 @@ using Jallavia.Hardware.Jallavia;
 using Stubs.HttpSampleMover;
 using Xunit;
 
-namespace Tests.Jallavia;
+namespace Tests.HardwareJallavia;
 
 public class SampleMoverTests
 {

@@ -5,7 +5,7 @@ using Jallavia.Hardware.Jallavia;
 using Stubs.ConveyorDrive;
 using Xunit;
 
-namespace Tests.Jallavia;
+namespace Tests.HardwareJallavia;
 
 public class ConveyorDriveTests
 {
