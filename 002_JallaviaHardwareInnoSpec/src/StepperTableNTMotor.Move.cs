@@ -37,6 +37,9 @@ public partial class StepperTableNtMotor
             _ => 0
         };
 
+        // A Stop made while nothing ran, or the one after a position error, leaves the abort event set; cleared
+        // here so this run is waited for.
+        _detectFinishAbortEvent.Reset();
         _isHoming = positionType == PositionType.Homing;
         IsRunning = true;
         if (!_motor.StartTravelProfile())

@@ -123,8 +123,8 @@ public partial class StepperTableNtMotor : MotorDriver
                 {
                     _positionError = true;
                     var position = _motor.GetPosition();
-                    // Stop sets the abort event; since it is an AutoResetEvent, the next wait
-                    // consumes that signal and ends the loop at once.
+                    // Stop sets the abort event; the loop ends with the break below, so the signal
+                    // stays set until the next Move clears it.
                     Stop();
                     // Set the X position to expected end position.
                     _motor.ResetPositionError(false, endPosition);

@@ -43,7 +43,7 @@ namespace CommandsPD4I
     /// </summary>
     public class ComMotorCommands
     {
-        private const int ReplyTimeoutMs = 500;
+        private const int ReplyTimeoutMs = 1000;
         private readonly object _lock = new();
 
         public string SelectedPort { get; set; }
@@ -166,16 +166,19 @@ namespace CommandsPD4I
                 string reply;
                 try
                 {
-                    reply = port.ReadTo("\r");
+                    // A late reply to an earlier request that timed out is skipped.
+                    do
+                    {
+                        reply = port.ReadTo("\r");
+                    }
+                    while (!reply.StartsWith(address + body, StringComparison.Ordinal));
                 }
                 catch (TimeoutException)
                 {
                     return null;
                 }
 
-                if (!reply.StartsWith(address, StringComparison.Ordinal) || reply.EndsWith('?'))
-                    return null;
-                return reply.Substring(address.Length);
+                return reply.EndsWith('?') ? null : reply.Substring(address.Length);
             }
         }
 

@@ -22,7 +22,12 @@ public sealed class ControllerSimulation : IDisposable
     public ControllerSimulation(string linkPath, params int[] addresses)
     {
         foreach (var address in addresses)
+        {
             _axes[address] = new Axis(address);
+            // Runs the request path once (an empty command changes nothing), so the first probe is answered as
+            // fast as a real controller's.
+            Handle("#" + address);
+        }
         _terminal = new PseudoTerminal(linkPath, OnData);
     }
 
