@@ -121,7 +121,7 @@ public sealed class Axis
 
     public int Address { get; }
 
-    public double TravelEnd { get; set; } = 1_000_000;
+    public double TravelEnd { get; } = 1_000_000;
 
     public double Position
     {
