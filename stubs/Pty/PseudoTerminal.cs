@@ -36,6 +36,7 @@ public sealed class PseudoTerminal : IDisposable
     {
         if (openpty(out _master, out _slave, 0, 0, 0) != 0) throw new IOException("openpty failed: " + Marshal.GetLastWin32Error());
         DevicePath = Marshal.PtrToStringAnsi(ttyname(_slave))!;
+        ReleaseSettings(new byte[64]);
         LinkPath = Path.GetFullPath(linkPath);
         if (File.Exists(LinkPath) || new FileInfo(LinkPath).LinkTarget != null) File.Delete(LinkPath);
         File.CreateSymbolicLink(LinkPath, DevicePath);
@@ -70,7 +71,8 @@ public sealed class PseudoTerminal : IDisposable
     /// <summary>
     /// A pty keeps the line settings of the last driver that opened it, and takes no data bits or parity: a driver
     /// reopening it with 7E1 then changes nothing, which .NET's SerialPort reports as an invalid setting. Once no
-    /// driver holds the port (SerialPort holds it exclusively while open), the speed is set back to 50 baud.
+    /// driver holds the port (SerialPort holds it exclusively while open), the speed is set back to 50 baud; a new
+    /// pty starts there, before any driver can open it.
     /// </summary>
     private void ReleaseSettings(byte[] termios)
     {
