@@ -8,14 +8,16 @@ using System.Threading.Tasks;
 
 namespace Jallavia.Hardware.Device.Devices.Serial
 {
-    /// <summary>Named serial port (e.g. "COM3" or "/dev/ttyUSB0").</summary>
+    /// <summary>Named serial port (e.g. "COM3" or "/dev/ttyUSB0"). Off Windows, SerialPort opens a "COMn" name as a
+    /// path, so the COMn links in the working directory are ports too.</summary>
     public class ComPort
     {
         public ComPort(string name) { Name = name; }
         public string Name { get; set; }
         public static IEnumerable<ComPort> GetAvailablePorts()
         {
-            foreach (var n in SerialPort.GetPortNames()) yield return new ComPort(n);
+            var links = OperatingSystem.IsWindows() ? [] : Directory.GetFiles(".", "COM*").Select(Path.GetFileName);
+            foreach (var n in links.Concat(SerialPort.GetPortNames())) yield return new ComPort(n);
         }
     }
 }

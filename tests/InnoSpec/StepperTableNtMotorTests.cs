@@ -29,9 +29,9 @@ public sealed class StepperTableNtMotorTests : IDisposable
         _motor.Initialize(new CommandArgs(new Dictionary<string, object> { ["SerialPort"] = "21", ["Direction"] = "Left" }));
 
     [Fact]
-    public void InitializeFindsTheMotorAddressAndConfiguresTheController()
+    public void InitializeFindsThePortAndTheMotorAddressAndConfiguresTheController()
     {
-        Initialize();
+        _motor.Initialize(new CommandArgs(new Dictionary<string, object> { ["Direction"] = "Left" }));
 
         Assert.Equal("COM21", _motor.SerialPortName);
         Assert.Equal(10f, _motor.MaxSpeedMm);
