@@ -46,7 +46,7 @@ public class UnispectralCamera : Camera
         _lib.Connect(arguments.ProgressManager);
         SpectralROI = arguments.GetValue("SpectralRoi", "1;1;1;1;1;1;1;1;1;1");
 
-        _imageBuffer = new ushort[ImageWidth, ImageLines, Wavelengths.Length];
+        _imageBuffer = new ushort[ImageWidth, ImageLines, AllWaveLengthsList.Length];
 
         Gain = arguments.GetValueFloat("Gain",1);
         DarkReferenceValue = (ushort) arguments.GetValueShort("DarkReferenceValue",0);

@@ -248,5 +248,7 @@ public partial class UnispectralLib : IDisposable
     public void Dispose()
     {
         Dispose(_handle);
+        if (_instance == this)
+            _instance = null;
     }
 }
