@@ -94,11 +94,6 @@ public class HySpexStepperTableMotor : MotorDriver
                     _translationStage = new(stage, type);
                 }
             }
-
-            SerialPortName = "Auto";
-            // Leaves the newly detected stages at rest and completes the reset of the base driver
-            // state.
-            Stop(true);
         }
 
         // Only a translation stage is required. The focus stage is optional and controls
@@ -108,6 +103,10 @@ public class HySpexStepperTableMotor : MotorDriver
             throw new StageNotFoundException(@"Unable to detect stage. Ensure that the stage is connected and that it is not in use by another application.");
         }
 
+        SerialPortName = "Auto";
+        // Leaves the newly detected stages at rest and completes the reset of the base driver
+        // state.
+        Stop(true);
     }
 
     public override bool SupportVerticalMovement => _focusStage != null;

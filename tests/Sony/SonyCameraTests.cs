@@ -158,7 +158,7 @@ public class SonyCameraTests : IDisposable
         Assert.Contains("2 2 42", File.ReadAllLines(camera.LastDownloadedSettingsFilePath));
         File.WriteAllText(upload, "1 2 1\n");
         var e = Assert.Throws<ApplicationException>(() => camera.UploadSettingsFile(upload));
-        Assert.Contains("UploadSettingsFile", e.Message);
+        Assert.Contains("UploadSettingsFile failed. bad line in the settings file", e.Message);
     }
 
     [X64Fact]
