@@ -4,7 +4,6 @@ using System.IO.Ports;
 using System.Net;
 using System.Collections.Generic;
 using System.Threading;
-using System.Threading.Tasks;
 
 namespace Jallavia.Hardware.Device.Devices.Serial
 {
@@ -105,14 +104,6 @@ namespace Jallavia.Hardware.Device.Util
         public static void AwaitOrThrow(CancellationToken signal, Time timeout)
         {
             if (!signal.WaitHandle.WaitOne(timeout.TimeSpan)) throw new TimeoutException("Timed out after " + timeout);
-        }
-        public static void AwaitOrThrow(Task task, Time timeout)
-        {
-            if (!task.Wait(timeout.TimeSpan)) throw new TimeoutException("Timed out after " + timeout);
-        }
-        public static void AwaitOrThrow(WaitHandle handle, Time timeout)
-        {
-            if (!handle.WaitOne(timeout.TimeSpan)) throw new TimeoutException("Timed out after " + timeout);
         }
     }
 
