@@ -67,7 +67,7 @@ public class LucidControlSampleMover : BaseConveyor
             ret = lucidControlDo.SetIo(channel, new ValueDI1(valueToSet != 0));
         }
 
-        // A device that is neither AO nor DO leaves ret at Failed, so the warning is logged.
+        // A device that is neither AO nor DO leaves ret at IO_RETURN_ERR_INTERNAL, so the warning is logged.
         // Failures never throw.
         if (ret != IoReturn.IO_RETURN_OK)
             Logger.Warn($"Failed to set analog output value: {valueToSet} - state: {ret.ToString()}");
