@@ -7,6 +7,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Jallavia.Breeze.Client.Core.Commands;
+using Jallavia.Hardware.Device.Util;
 
 namespace Jallavia.Breeze.Client.Core
 {
