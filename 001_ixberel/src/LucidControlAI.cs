@@ -964,7 +964,7 @@ namespace ixberel
             VALUE = 0x1000,
             MODE = 0x1100,
             FLAGS = 0x1101,
-            NR_SAMPLES = 0x1112,
+            NR_SAMPLES = 0x1113,
             OFFSET = 0x1120,
             CALLOW = 0x1130,
             CALHIGH = 0x1131,

@@ -130,7 +130,7 @@ namespace ixberel
         /// <summary>
         /// A reply starts with a 2-byte header: a status byte, then the payload length. Returns the
         /// total number of bytes read, or -1 when the header or the payload could not be read in
-        /// full.
+        /// full; the header is then dropped, so the status is IO_RETURN_ERR_INTERNAL.
         /// </summary>
         internal Int32 Receive()
         {
@@ -159,6 +159,7 @@ namespace ixberel
                         {
                             Debug.WriteLine("Read Payload Error: " + bytesRead.ToString());
                             bytesRead = -1;
+                            this.header = null;
                         }
                     }                    
                 }
@@ -167,14 +168,15 @@ namespace ixberel
             else
             {
                 bytesRead = -1;
+                this.header = null;
             }
             Debug.WriteLineIf(this.data == null, "RX receive data is null, Return " + bytesRead.ToString());
             return bytesRead;
         }
 
         /// <summary>
-        /// The status comes from the first header byte. If Receive never set the header, the
-        /// indexing throws, and the catch maps that to IO_RETURN_ERR_INTERNAL.
+        /// The status comes from the first header byte. If Receive never set the header or dropped
+        /// it, the indexing throws, and the catch maps that to IO_RETURN_ERR_INTERNAL.
         /// </summary>
         internal IoReturn GetStatusCode()
         {

@@ -157,6 +157,10 @@ public class IxberelTests
         var group = new ValueVOS4[4];
         Assert.Equal(IoReturn.IO_RETURN_OK, device.GetIoGroup(new[] { false, true, true, false }, group));
         Assert.Equal(new[] { 0.0, 7.5 }, new[] { group[1], group[2] }.Select(v => v.GetVoltage()));
+        Assert.Equal(IoReturn.IO_RETURN_OK, device.SetParamNrSamples(2, false, 16));
+        Assert.Equal(IoReturn.IO_RETURN_OK, device.GetParamNrSamples(2, out ushort nrSamples));
+        Assert.Equal(16, nrSamples);
+        Assert.Equal(new byte[] { 16, 0 }, volts.GetParameter(0x1113, 2));
         device.Close();
 
         using var amps = new SimulatedModule("AI8", 0x1110).ListenTcp(4106);
@@ -259,6 +263,38 @@ public class IxberelTests
         Assert.Equal(IoReturn.IO_RETURN_OK, device.SetIo(0, new ValueCUS2(0.01)));
         Assert.Equal(0.01, amps.GetValue(0), 9);
         device.Close();
+    }
+
+    [Fact]
+    public void MissingOrShortReplyIsAnErrorStatus()
+    {
+        var silent = new LucidControlDI4(new ReplyCom());
+        Assert.Equal(IoReturn.IO_RETURN_ERR_INTERNAL, silent.GetIo(0, new ValueDI1()));
+        var shortPayload = new LucidControlAI4(new ReplyCom(0x00, 0x02, 0x10)); // two bytes announced, one sent
+        Assert.Equal(IoReturn.IO_RETURN_ERR_INTERNAL, shortPayload.GetParamNrSamples(0, out _));
+    }
+
+    // A transport that hands out the given reply bytes and then nothing, as when a device stops answering.
+    private sealed class ReplyCom(params byte[] reply) : Com
+    {
+        private readonly Queue<byte> _reply = new(reply);
+
+        public override int Write(byte[] data) => data.Length;
+
+        public override int Read(byte[] data, int len)
+        {
+            int n = 0;
+            while (n < len && _reply.TryDequeue(out var b))
+            {
+                data[n++] = b;
+            }
+            return n;
+        }
+
+        public override bool Open() => true;
+        public override bool Close() => true;
+        public override bool SetReadTimeout(int timeout) => true;
+        public override bool isOpened() => true;
     }
 
     [Fact]
