@@ -108,6 +108,7 @@ namespace ixberel {
 					client = new System.Net.Sockets.TcpClient();
 					client.Connect(serverName, serverPort);
 				} catch {
+					client.Close();
 					ok = false;
 					return ok;
 				}

@@ -42,10 +42,11 @@ namespace ixberel
         /* method to calculate current in A */
         private Int16 CalcValue(double current)
         {
-            // Truncates toward zero, so 1.2345 A gives 1234 mA. Only about ±32.767 A fits in
-            // Int16, and beyond that the unchecked cast gives an unspecified result.
+            // Truncates toward zero, so 1.2345 A gives 1234 mA. The product is first rounded to 6
+            // decimals, so 1.001 A (1000.9999999999999 in double) gives 1001 mA. Only about
+            // ±32.767 A fits in Int16, and beyond that the unchecked cast gives an unspecified result.
             current *= 1000.0;  	//A->mA
-            return (Int16)current;
+            return (Int16)Math.Round(current, 6);
         }
 
         /* method to calculate current */

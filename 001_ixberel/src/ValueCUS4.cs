@@ -42,10 +42,12 @@ namespace ixberel
         /* method to calculate current in A */
         private int CalcValue(double current)
         {
-            // Truncates toward zero, so 1.5 A gives 1500000 µA. Int32 limits this to about ±2147
-            // A, and larger inputs give an unspecified result from the unchecked cast.
+            // Truncates toward zero, so 1.5 A gives 1500000 µA. The product is first rounded to 6
+            // decimals, so 0.000249 A (248.99999999999997 in double) gives 249 µA. Int32 limits
+            // this to about ±2147 A, and larger inputs give an unspecified result from the
+            // unchecked cast.
             current *= 1000000.0;   //A->µA
-            return (int)current;
+            return (int)Math.Round(current, 6);
         }
 
         /* method to calculate current */

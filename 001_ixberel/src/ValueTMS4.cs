@@ -44,10 +44,10 @@ namespace ixberel
         /* method to calculate value */
         private Int32 CalcValue(double temperature)
         {
-            // Truncates toward zero, so 21.567 °C gives 2156. 0.29 times 100 is 28.999999999999996
-            // in double, so it becomes 28, not 29.
+            // Truncates toward zero, so 21.567 °C gives 2156. The product is first rounded to 6
+            // decimals: 0.29 times 100 is 28.999999999999996 in double, and it becomes 29.
             temperature *= 100.0;   //°C->1/100°C
-            return (Int32)temperature;
+            return (Int32)Math.Round(temperature, 6);
         }
 
         /* method to calculate temperature */

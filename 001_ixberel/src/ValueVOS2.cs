@@ -42,10 +42,11 @@ namespace ixberel
         /* method to calculate voltage */
         private Int16 CalcValue(double voltage)
         {
-            // Truncates toward zero, so 1.25 V gives 1250 and -0.0015 V gives -1. Beyond the Int16
-            // range, the unchecked cast gives an unspecified result.
+            // Truncates toward zero, so 1.25 V gives 1250 and -0.0015 V gives -1. The product is
+            // first rounded to 6 decimals, so 1.001 V (1000.9999999999999 in double) gives 1001.
+            // Beyond the Int16 range, the unchecked cast gives an unspecified result.
             voltage *= 1000.0;  	//V->mV
-            return (Int16)voltage;
+            return (Int16)Math.Round(voltage, 6);
         }
 
         /* method to calculate voltage */

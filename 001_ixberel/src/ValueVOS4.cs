@@ -42,10 +42,11 @@ namespace ixberel
         /* method to calculate value */
         private Int32 CalcValue(double voltage)
         {
-            // Truncates toward zero, so 1.5 V gives 1500000 µV. Above about 2147.48 V, the
-            // unchecked cast gives an unspecified result.
+            // Truncates toward zero, so 1.5 V gives 1500000 µV. The product is first rounded to 6
+            // decimals, so 0.000249 V (248.99999999999997 in double) gives 249. Above about
+            // 2147.48 V, the unchecked cast gives an unspecified result.
             voltage *= 1000000.0;   //V -> µV
-            return (Int32)voltage;
+            return (Int32)Math.Round(voltage, 6);
         }
 
         /* method to calculate voltage */
