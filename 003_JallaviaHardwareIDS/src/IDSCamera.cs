@@ -15,6 +15,11 @@ namespace Jallavia.Hardware.Device.Devices.Cameras.IDS
             _device = device;
         }
 
+        /// <summary>
+        /// The node map of the device as opened now; reopening gives a new one.
+        /// </summary>
+        public peak.core.NodeMap RemoteNodeMap => _device.RemoteNodeMap;
+
         public void ReInitialize()
         {
             _device.Close();
@@ -28,7 +33,7 @@ namespace Jallavia.Hardware.Device.Devices.Cameras.IDSApi
     public interface IIDSCamera
     {
         /// <summary>
-        /// Reopens the device so that its node map can be used again.
+        /// Reopens the device; node maps from before stay invalid.
         /// </summary>
         void ReInitialize();
     }

@@ -21,7 +21,7 @@ namespace Jallavia.Hardware.IDS
 
         private IDSCamera camera;
 
-        public NodeMap NodeMap { get; init; }
+        public NodeMap NodeMap { get; set; }
 
         public NodeMapService(IDSCamera camera)
         {
@@ -67,13 +67,14 @@ namespace Jallavia.Hardware.IDS
         }
 
         /// <summary>
-        /// Reinitializes the camera after the handle turned invalid; callers look nodes up again
-        /// afterwards, not reusing nodes from before.
+        /// Reinitializes the camera after the handle turned invalid and takes its new node map;
+        /// callers look nodes up again afterwards, not reusing nodes from before.
         /// </summary>
         private void SetNewNodeMap()
         {
             Logger.Warn("PEAK_RETURN_CODE_INVALID_HANDLE - Reinitializing");
             camera.ReInitialize();
+            NodeMap = camera.RemoteNodeMap;
         }
 
         public void SetValue(string nodeName, string enumValue)

@@ -1,8 +1,8 @@
 // Stands in for the IDS peak .NET API (namespaces peak.core and peak.core.nodes): one simulated camera whose remote
 // node map holds typed nodes (float, integer, boolean, string, enumeration, command) with ranges, increments and
 // access status. The Gain range follows GainSelector, AcquisitionStart locks the image format nodes until
-// AcquisitionStop, closing the device makes every handle invalid until it is opened again, and a lost connection
-// makes node access fail with an IO error.
+// AcquisitionStop, closing the device makes every handle invalid for good (opening it again gives a new node map over
+// the same camera settings), and a lost connection makes node access fail with an IO error.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -61,7 +61,7 @@ namespace peak.core
             IsOpen = true;
         }
 
-        public NodeMap RemoteNodeMap { get; }
+        public NodeMap RemoteNodeMap { get; private set; }
 
         public bool IsOpen { get; private set; }
 
@@ -79,11 +79,16 @@ namespace peak.core
                 throw new Exception("PEAK_RETURN_CODE_IO: device not reachable");
             }
 
+            if (!IsOpen)
+            {
+                RemoteNodeMap = RemoteNodeMap.Reopened();
+            }
+
             IsOpen = true;
         }
 
         /// <summary>
-        /// Node handles stay invalid until the device is opened again.
+        /// The node map stays invalid; Open gives a new one.
         /// </summary>
         public void Close()
         {
@@ -95,6 +100,7 @@ namespace peak.core
     public class NodeMap
     {
         private readonly Dictionary<string, Node> _nodes = new();
+        private bool _stale;
 
         internal NodeMap(Device device)
         {
@@ -110,9 +116,24 @@ namespace peak.core
             return node;
         }
 
+        /// <summary>
+        /// A new map over the same nodes; this map becomes invalid.
+        /// </summary>
+        internal NodeMap Reopened()
+        {
+            _stale = true;
+            var map = new NodeMap(Device);
+            foreach (var node in _nodes.Values)
+            {
+                map.Add(node);
+            }
+
+            return map;
+        }
+
         internal void Check()
         {
-            if (!Device.IsOpen)
+            if (!Device.IsOpen || _stale)
             {
                 throw new Exception("PEAK_RETURN_CODE_INVALID_HANDLE: the device is closed");
             }
