@@ -1,8 +1,9 @@
 // Stands in for the pylon .NET camera API (namespace Basler.Pylon): the list of connected cameras, opening one by
 // serial number, its parameters and its stream grabber. Two simulated cameras are connected: a USB one whose
 // user-defined values carry an imager calibration (type, wavelength polynomial, ROI offsets) and a GigE one reached
-// through 127.0.0.1. Binning rescales the ROI; each grab is paced by the resulting frame rate and holds Mono12 (or
-// Mono8) pixels computed from the ROI, the binning and the exposure time.
+// through 127.0.0.1. Both are found in single-frame acquisition (one frame per grabber start) until continuous
+// acquisition is configured. Binning rescales the ROI; each grab is paced by the resulting frame rate and holds Mono12
+// (or Mono8) pixels computed from the ROI, the binning and the exposure time.
 using System.Diagnostics;
 
 namespace Basler.Pylon;
@@ -60,9 +61,10 @@ public static class CameraFinder
 
 public static class Configuration
 {
-    /// <summary>Sets up continuous acquisition; the simulated cameras only acquire continuously.</summary>
+    /// <summary>Sets up continuous acquisition on the camera that raised the event.</summary>
     public static void AcquireContinuous(object? sender, EventArgs e)
     {
+        ((Camera)sender!).Parameters[PLCamera.AcquisitionMode].SetValue(PLCamera.AcquisitionMode.Continuous);
     }
 }
 
@@ -76,7 +78,7 @@ public class Camera : IDisposable
     private long _width, _height, _offsetX, _offsetY, _binningHorizontal = 1, _binningVertical = 1;
     private double _exposureTime = 5000, _acquisitionFrameRate = 100;
     private bool _acquisitionFrameRateEnable;
-    private string _pixelFormat = "Mono8", _userDefinedValueSelector = "Value1";
+    private string _pixelFormat = "Mono8", _userDefinedValueSelector = "Value1", _acquisitionMode = "SingleFrame";
 
     public Camera(string serialNumber)
     {
@@ -107,6 +109,7 @@ public class Camera : IDisposable
             (_offsetY, _height) = Rescale(_offsetY, _height, _binningVertical, v, _device.SensorHeight, HeightIncrement);
             _binningVertical = v;
         }, () => 1, () => 4, 1));
+        p.Add("AcquisitionMode", new EnumParameter("AcquisitionMode", () => _acquisitionMode, v => _acquisitionMode = v, "SingleFrame", "Continuous"));
         p.Add("PixelFormat", new EnumParameter("PixelFormat", () => _pixelFormat, v => _pixelFormat = v, "Mono8", "Mono12"));
         p.Add("UserDefinedValueSelector", new EnumParameter("UserDefinedValueSelector", () => _userDefinedValueSelector,
             v => _userDefinedValueSelector = v, "Value1", "Value2", "Value3", "Value4", "Value5"));
@@ -124,6 +127,8 @@ public class Camera : IDisposable
     public event EventHandler? CameraOpened;
 
     private int SelectedUserValue => _userDefinedValueSelector[^1] - '1';
+
+    internal bool SingleFrame => _acquisitionMode == "SingleFrame";
 
     /// <summary>Limited by the frame rate setting when enabled, by the exposure time and by the sensor's row readout.</summary>
     internal double ResultingFrameRate =>
@@ -202,12 +207,13 @@ public class StreamGrabber(Camera camera)
 {
     private readonly Stopwatch _clock = new();
     private TimeSpan _lastFrame;
-    private long _imageNumber;
+    private long _imageNumber, _framesSinceStart;
 
     public void Start()
     {
         _clock.Restart();
         _lastFrame = TimeSpan.Zero;
+        _framesSinceStart = 0;
     }
 
     public void Stop()
@@ -221,7 +227,7 @@ public class StreamGrabber(Camera camera)
         if (!_clock.IsRunning)
             throw new InvalidOperationException("The stream grabber is not started");
         var due = _lastFrame + TimeSpan.FromSeconds(1 / camera.ResultingFrameRate);
-        var wait = due - _clock.Elapsed;
+        var wait = camera.SingleFrame && _framesSinceStart > 0 ? TimeSpan.MaxValue : due - _clock.Elapsed;
         if (wait > TimeSpan.FromMilliseconds(timeoutMs))
         {
             Thread.Sleep(timeoutMs);
@@ -230,6 +236,7 @@ public class StreamGrabber(Camera camera)
         if (wait > TimeSpan.Zero)
             Thread.Sleep(wait);
         _lastFrame = wait > TimeSpan.Zero ? due : _clock.Elapsed;
+        _framesSinceStart++;
         return new GrabResult(camera.Frame(), ++_imageNumber);
     }
 }

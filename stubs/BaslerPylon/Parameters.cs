@@ -40,8 +40,14 @@ public static class PLCamera
     public static readonly IntegerName BinningVertical = new("BinningVertical");
     public static readonly IntegerName UserDefinedValue = new("UserDefinedValue");
     public static readonly BooleanName AcquisitionFrameRateEnable = new("AcquisitionFrameRateEnable");
+    public static readonly AcquisitionModeName AcquisitionMode = new();
     public static readonly PixelFormatName PixelFormat = new();
     public static readonly UserDefinedValueSelectorName UserDefinedValueSelector = new();
+
+    public sealed class AcquisitionModeName() : EnumName("AcquisitionMode")
+    {
+        public readonly string SingleFrame = "SingleFrame", Continuous = "Continuous";
+    }
 
     public sealed class PixelFormatName() : EnumName("PixelFormat")
     {

@@ -154,11 +154,11 @@ namespace Basler
             // Create a new camera object.
             _camera = new Pylon.Camera(cameraSerialNumber);
 
-            // Establish a connection to the camera.
-            _camera.Open();
-
             // Register the continuous configuration event handler.
             _camera.CameraOpened += Configuration.AcquireContinuous;
+
+            // Establish a connection to the camera.
+            _camera.Open();
 
             Logger.Info($"Initiating {GetName} - {cameraType}");
 
@@ -239,17 +239,16 @@ namespace Basler
                 {
                     try
                     {
-                        // Returning here still runs nothing after the try, so base.Dispose is
-                        // skipped when no camera was created.
-                        if (_camera == null)
-                            return;
-
-                        // The grabber is stopped before Close so an active grab does not outlive
-                        // the connection.
-                        _camera.StreamGrabber.Stop();
-                        _camera.CameraOpened -= Configuration.AcquireContinuous;
-                        _camera.Close();
-                        _camera.Dispose();
+                        // Nothing to release when no camera was created; base.Dispose still runs.
+                        if (_camera != null)
+                        {
+                            // The grabber is stopped before Close so an active grab does not
+                            // outlive the connection.
+                            _camera.StreamGrabber.Stop();
+                            _camera.CameraOpened -= Configuration.AcquireContinuous;
+                            _camera.Close();
+                            _camera.Dispose();
+                        }
                     }
                     catch
                     {
