@@ -197,6 +197,28 @@ public class SonyCameraTests : IDisposable
         Assert.False(File.Exists(camera.LastDownloadedImageFilePath));
     }
 
+    [X64Fact]
+    public void AnUnreadablePictureIsRefusedBeforeItsRowsAreCopied()
+    {
+        var folder = Path.Join(Directory.GetCurrentDirectory(), "TestImages");
+        Directory.CreateDirectory(folder);
+        try
+        {
+            File.WriteAllBytes(Path.Join(folder, "CAPTURED_IMAGE_00001.JPG"), [1, 2, 3]);
+            using var camera = new SonyCamera(new Runtime());
+            camera.Initialize(Args(("UseServerCameraForTest", true)));
+            camera.OpenShutter();
+            camera.PreCaptureFrames();
+            var e = Assert.Throws<ApplicationException>(camera.CaptureFrame);
+            Assert.Contains("9504x6336", e.Message);
+            camera.PostCaptureFrames();
+        }
+        finally
+        {
+            Directory.Delete(folder, true);
+        }
+    }
+
     [Fact]
     public void TestModeCopiesTheUsersImage()
     {

@@ -376,6 +376,14 @@ namespace Sony
                 {
                     TakePicture();
                     _rgbImage = Cv2.ImRead(LastDownloadedImageFilePath);
+                    // An unreadable file gives an empty image; the rows below read ImageWidth
+                    // pixels of ImageLines rows.
+                    if (_rgbImage.Cols < ImageWidth || _rgbImage.Rows < ImageLines)
+                    {
+                        _rgbImage.Dispose();
+                        _rgbImage = null;
+                        throw new ApplicationException($"SonyCamera needs a {ImageWidth}x{ImageLines} picture, {LastDownloadedImageFilePath} is not one");
+                    }
                     // The pixels are now in memory, so the downloaded file is no longer needed.
                     TryToDelete(LastDownloadedImageFilePath);
                 }
