@@ -43,8 +43,8 @@ namespace Jallavia.Breeze.Client.Core
         private bool _stopListeningToServerEvents = false;
 
         /// <summary>
-        /// Replaced by ListenToServer when the stream loop starts, so a cancel before that point
-        /// hits the earlier instance.
+        /// Replaced by StopReadThread before it starts the stream loop again, so a cancel always
+        /// hits the instance of the loop that runs.
         /// </summary>
         private CancellationTokenSource _predictCancellationTokenSource = new CancellationTokenSource();
 
@@ -58,7 +58,8 @@ namespace Jallavia.Breeze.Client.Core
         private Action<PredictionObject> _onPredictionObject;
 
         private readonly Task _listenToServerEventsTask;
-        private readonly Task _listenToServerTask;
+        private readonly Action _listenToServer;
+        private Task _listenToServerTask;
 
         /// <summary>
         /// Connects the command socket synchronously, so construction throws if the server is
@@ -95,7 +96,8 @@ namespace Jallavia.Breeze.Client.Core
                 },
                 TaskCreationOptions.LongRunning);
 
-            _listenToServerTask = Task.Factory.StartNew(() =>
+            // Kept, so StopReadThread can start the stream loop again after cancelling it.
+            _listenToServer = () =>
                 {
                     try
                     {
@@ -107,8 +109,8 @@ namespace Jallavia.Breeze.Client.Core
                     {
                         _onErrorEventHandler?.Invoke(e);
                     }
-                },
-                TaskCreationOptions.LongRunning);
+                };
+            _listenToServerTask = Task.Factory.StartNew(_listenToServer, TaskCreationOptions.LongRunning);
         }
 
         public bool IsListeningToServer { get; private set; }
@@ -131,7 +133,7 @@ namespace Jallavia.Breeze.Client.Core
             {
                 return Status.FromJson(GetStatusString());
             }
-            catch (SocketException sE)
+            catch (IOException iE) when (iE.InnerException is SocketException sE)
             {
                 if (sE.SocketErrorCode == SocketError.ConnectionRefused)
                 {
@@ -377,12 +379,13 @@ namespace Jallavia.Breeze.Client.Core
         }
 
         /// <summary>
-        /// Waits up to 10 s for the event loop to signal completion, then gives each task 1 s to
-        /// finish.
+        /// Cancels the stream loop and waits up to 10 s for the event loop to signal completion,
+        /// then gives each task 1 s to finish.
         /// </summary>
         private void StopTasks()
         {
             _stopListeningToServerEvents = true;
+            _predictCancellationTokenSource.Cancel();
             _doneListeningToServerEvents.WaitOrThrow(TimeSpan.FromSeconds(10));
             _listenToServerTask.Wait(TimeSpan.FromSeconds(1));
             _listenToServerEventsTask.Wait(TimeSpan.FromSeconds(1));
@@ -407,8 +410,9 @@ namespace Jallavia.Breeze.Client.Core
         }
 
         /// <summary>
-        /// Cancelling ends the stream loop; ListenToServer does not restart it, so streaming stops
-        /// for the rest of this client's life.
+        /// Cancelling ends the stream loop and drops its connection with any partly read frame;
+        /// the loop is then started again on a new connection, so later captures and predictions
+        /// are still delivered.
         /// </summary>
         private void StopReadThread()
         {
@@ -419,6 +423,9 @@ namespace Jallavia.Breeze.Client.Core
             
             _predictCancellationTokenSource.Cancel();
             _donePredictEvent.WaitOrThrow(TimeSpan.FromSeconds(10));
+            _listenToServerTask.Wait(TimeSpan.FromSeconds(1));
+            _predictCancellationTokenSource = new CancellationTokenSource();
+            _listenToServerTask = Task.Factory.StartNew(_listenToServer, TaskCreationOptions.LongRunning);
         }
 
         /// <summary>
@@ -464,8 +471,8 @@ namespace Jallavia.Breeze.Client.Core
             {
                 var readBuffer = new byte[_commandTcpClient.ReceiveBufferSize];
 
-                // Reads until no bytes are buffered. A reply split across TCP segments with a gap
-                // between them would be returned incomplete.
+                // Reads until the reply's line ending has arrived, so a reply split across TCP
+                // segments with a gap between them is still read whole.
                 do
                 {
                     int readBytes = stream.Read(readBuffer, 0, readBuffer.Length);
@@ -475,7 +482,7 @@ namespace Jallavia.Breeze.Client.Core
                     }
 
                     memoryStream.Write(readBuffer, 0, readBytes);
-                } while (stream.DataAvailable);
+                } while (memoryStream.GetBuffer()[memoryStream.Length - 1] != _lineEnding[_lineEnding.Length - 1]);
                 
                 return Encoding.ASCII.GetString(memoryStream.ToArray(), 0, (int)memoryStream.Length).Replace("\r\n", "");
             }
@@ -582,8 +589,6 @@ namespace Jallavia.Breeze.Client.Core
             IsListeningToServer = true;
             _readThreadStarted.Set();
             _donePredictEvent.Reset();
-            
-            _predictCancellationTokenSource = new CancellationTokenSource();
 
             try
             {

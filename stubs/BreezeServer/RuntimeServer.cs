@@ -80,6 +80,12 @@ public sealed class RuntimeServer : IDisposable
     public int StreamPort { get; }
     public string Workspace { get; }
 
+    /// <summary>
+    /// Replies go out in writes of at most 4096 bytes, this far apart, as from a server that flushes a buffered
+    /// writer over a slow link.
+    /// </summary>
+    public TimeSpan ReplyPause { get; set; }
+
     /// <summary>Number of clients connected to both the event and the stream port.</summary>
     public int ListeningClients
     {
@@ -149,9 +155,15 @@ public sealed class RuntimeServer : IDisposable
                 {
                     continue;
                 }
-                var reply = Handle(line);
-                // One write per reply: the client reads until no more bytes are buffered.
-                socket.Send(Encoding.ASCII.GetBytes(reply.ToJsonString() + "\r\n"));
+                var reply = Encoding.ASCII.GetBytes(Handle(line).ToJsonString() + "\r\n");
+                for (int offset = 0; offset < reply.Length; offset += 4096)
+                {
+                    if (offset > 0)
+                    {
+                        Thread.Sleep(ReplyPause);
+                    }
+                    socket.Send(reply, offset, Math.Min(4096, reply.Length - offset), SocketFlags.None);
+                }
             }
         }
         catch (Exception) when (_disposed)

@@ -196,6 +196,27 @@ public class BreezeClientTests : IDisposable
     }
 
     [Fact]
+    public void StreamIsStillReadAfterAFailedStartAndNoLongerAfterDispose()
+    {
+        Assert.Throws<Client.RuntimeException>(() => _client.StartPredict()); // no workflow loaded
+        _client.StartCapture(_rawLines.Enqueue);
+        Wait(() => !_rawLines.IsEmpty);
+        _client.StopCapture();
+        _client.Dispose();
+        Assert.False(_client.IsListeningToServer);
+    }
+
+    [Fact]
+    public void LargeReplyArrivingInPiecesIsReadWhole()
+    {
+        _server.ReplyPause = TimeSpan.FromMilliseconds(50);
+        var notes = new string('n', 10000);
+        _client.SetProperty("Notes", notes);
+        Assert.Equal(notes, _client.GetProperty<string>("Notes"));
+        Assert.Equal(1000f, _client.FrameRate);
+    }
+
+    [Fact]
     public void SendsAnyCommandAndKnowsTheLocalPaths()
     {
         Assert.Equal(_server.Workspace, _client.SendToServer(new GetWorkspacePathCommand()));
