@@ -28,6 +28,7 @@ public class CameraFrameReader : IDisposable
     private BinaryReader _streamReader;
     private BufferedStream _bufferedStream;
     private readonly ManualResetEvent _reconnectEvent;
+    private readonly Lock _readLock = new Lock();
 
     public int FrameSize { get; private set; }
 
@@ -36,7 +37,17 @@ public class CameraFrameReader : IDisposable
         _ipAddress = ipAddress;
         // Starts signalled so reads are not blocked before any reconnect happens.
         _reconnectEvent = new ManualResetEvent(true);
-        StartStream();
+        try
+        {
+            StartStream();
+        }
+        catch
+        {
+            // The caller never receives a reader whose construction failed, so what was opened is
+            // closed here.
+            Dispose();
+            throw;
+        }
     }
 
     private void StartStream()
@@ -97,9 +108,10 @@ public class CameraFrameReader : IDisposable
 
     public void Reconnect(Action setWhenNotConnected)
     {
-        // Blocks ReadFrameToBuffer while the socket is torn down, so no read runs on a disposed
-        // reader.
+        // Blocks ReadFrameToBuffer while the socket is torn down, and waits for a read that is
+        // already running, so no read runs on a disposed reader.
         _reconnectEvent.Reset();
+        using var readScope = _readLock.EnterScope();
         StopStream();
         // The callback runs with no stream open, so camera settings that change the stream can be
         // applied in between.
@@ -114,6 +126,8 @@ public class CameraFrameReader : IDisposable
     {
         // Waits at most 500 ms for an ongoing Reconnect to finish before failing.
         _reconnectEvent.WaitOrThrow(TimeSpan.FromMilliseconds(500));
+        // Held until the frame is read, so a Reconnect waits for it.
+        using var readScope = _readLock.EnterScope();
         // Read and verify frame header marker
         if (_streamReader.ReadByte() != FrameMarker) // "F"
         {
@@ -121,7 +135,7 @@ public class CameraFrameReader : IDisposable
         }
 
         // Read frame number
-        _streamReader.Read(stackalloc byte[2]); // Ignore the 2 most significant bytes
+        _streamReader.BaseStream.ReadExactly(stackalloc byte[2]); // Ignore the 2 most significant bytes
 
         var frameNumber = ReadUInt32BigEndian(_streamReader);
 
@@ -156,20 +170,21 @@ public class CameraFrameReader : IDisposable
     private ushort ReadUInt16BigEndian(BinaryReader reader)
     {
         Span<byte> bytes = stackalloc byte[2];
-        reader.Read(bytes);
+        reader.BaseStream.ReadExactly(bytes);
         return BinaryPrimitives.ReadUInt16BigEndian(bytes);
     }
 
     private uint ReadUInt32BigEndian(BinaryReader reader)
     {
         Span<byte> bytes = stackalloc byte[4];
-        reader.Read(bytes);
+        reader.BaseStream.ReadExactly(bytes);
         return BinaryPrimitives.ReadUInt32BigEndian(bytes);
     }
 
     public void Dispose()
     {
         StopStream();
+        _reconnectEvent.Dispose();
     }
 
     private class StreamHeader

@@ -97,7 +97,7 @@ public class SolravioCamera : Camera
     public override float FrameRate
     {
         get => _solravioClient.GetFramerate();
-        set => _solravioClient.SetFramerate((int) value);
+        set => _solravioClient.SetFramerate(value);
     }
 
     public override string SpectralROI

@@ -322,10 +322,18 @@ namespace Solravio.Jallavia
             if (!response.IsSuccessStatusCode)
             {
                 var responseBody = response.Content.ReadAsStringAsync().ConfigureAwait(false).GetAwaiter().GetResult();
-                var errBody =  JsonSerializer.Deserialize<ErrorBody>(responseBody, _jsonOptions);
+                ErrorBody? errBody = null;
+                try
+                {
+                    errBody = JsonSerializer.Deserialize<ErrorBody>(responseBody, _jsonOptions);
+                }
+                catch (JsonException)
+                {
+                    // A body that is not JSON of this shape falls through to the generic error.
+                }
                 // This matches the camera's exact text, so any change in that text falls through
                 // to the generic error.
-                if (errBody.Message.Message.Equals("Could not set desired selection : (16) Device or resource busy"))
+                if (errBody?.Message?.Message == "Could not set desired selection : (16) Device or resource busy")
                 {
                     throw new SolravioClientException("Must stop camera capture before setting integration time - steam will disconnect. Try settings new integration time again");
                 }

@@ -47,6 +47,12 @@ public sealed class CameraServer : IDisposable
         new Thread(AcceptStreams) { IsBackground = true, Name = "solravio stream" }.Start();
     }
 
+    /// <summary>
+    /// When above zero, the stream goes out in writes of this many bytes, a millisecond apart, as over a slow link
+    /// that delivers it in small segments.
+    /// </summary>
+    public int SegmentSize { get; set; }
+
     /// <summary>Number of frame streams open now; exposure can't be set while it is above zero.</summary>
     public int OpenStreams
     {
@@ -304,6 +310,7 @@ public sealed class CameraServer : IDisposable
                 (groups, cropStart, binning, width, bytesPerSample) = (BandGroups(), _cropStart, _binningHorizontal, OutputWidth, BytesPerSample);
             }
             var socket = client.Client;
+            socket.NoDelay = true;
             var header = new byte[16];
             Encoding.ASCII.GetBytes("STREAM").CopyTo(header, 0);
             BinaryPrimitives.WriteUInt16BigEndian(header.AsSpan(6), (ushort)groups.Count);
@@ -311,7 +318,7 @@ public sealed class CameraServer : IDisposable
             BinaryPrimitives.WriteUInt16BigEndian(header.AsSpan(10), 1);
             header[12] = (byte)bytesPerSample;
             Encoding.ASCII.GetBytes("END").CopyTo(header, 13);
-            socket.Send(header);
+            Send(socket, header);
 
             var frame = new byte[8 + groups.Count * width * bytesPerSample];
             var maxValue = bytesPerSample == 1 ? 255 : 65535;
@@ -352,7 +359,7 @@ public sealed class CameraServer : IDisposable
                         }
                     }
                 }
-                socket.Send(frame);
+                Send(socket, frame);
                 if (socket.Poll(TimeSpan.FromSeconds(1 / frameRate), SelectMode.SelectRead))
                 {
                     return;
@@ -369,6 +376,19 @@ public sealed class CameraServer : IDisposable
                 _streamClients.Remove(client);
             }
             client.Dispose();
+        }
+    }
+
+    private void Send(Socket socket, byte[] data)
+    {
+        var size = SegmentSize > 0 ? SegmentSize : data.Length;
+        for (var offset = 0; offset < data.Length; offset += size)
+        {
+            if (offset > 0)
+            {
+                Thread.Sleep(1);
+            }
+            socket.Send(data, offset, Math.Min(size, data.Length - offset), SocketFlags.None);
         }
     }
 

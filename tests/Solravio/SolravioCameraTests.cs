@@ -130,6 +130,20 @@ public class SolravioCameraTests
     }
 
     [Fact]
+    public void FramesArrivingInSmallSegmentsKeepTheirNumbers()
+    {
+        using var server = new CameraServer { SegmentSize = 3 };
+        using var camera = Open(("PixelFormat", "byte"), ("SpectralRoi", "1;0"), ("BinningSpatial", "4"));
+        var frames = StartCapture(camera);
+        camera.CaptureFrame();
+        camera.CaptureFrame();
+        camera.PostCaptureFrames();
+
+        Assert.Equal(new long[] { 20, 21 }, frames.Select(f => f.Number));
+        Assert.All(frames, f => Assert.Equal(16, f.Data.Length));
+    }
+
+    [Fact]
     public void ChangingExposureDuringCaptureReconnectsAndFramesFollowIt()
     {
         using var server = new CameraServer();
