@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.Threading;
 using CommandsPD4I;
@@ -146,7 +147,7 @@ public abstract class Smci : MotorDriver
 
             Direction = direction;
             IsRunning = true;
-            DetectRunFinished();
+            DetectRunFinished(timeout);
         }
 #pragma warning restore
     }
@@ -164,8 +165,9 @@ public abstract class Smci : MotorDriver
         return new Exception($"SMCI: {message}\nMotor driver error: {errorMessage}");
     }
     
-    private void DetectRunFinished()
+    private void DetectRunFinished(Time timeout)
     {
+        var watch = Stopwatch.StartNew();
         try {
             // Polls every 100 ms; Stop or Dispose signals the event, which ends the wait without
             // checking motor readiness.
@@ -175,6 +177,9 @@ public abstract class Smci : MotorDriver
                 }
                 if (Motor.IsMotorReady()) {
                     return;
+                }
+                if (watch.Elapsed > timeout.TimeSpan) {
+                    throw new TimeoutException("SMCI: the move did not finish within " + timeout);
                 }
             }
         }

@@ -42,4 +42,15 @@ public class SmciTests
         Assert.Equal(1.5f, motor.Position);
         Assert.False(motor.IsRunning);
     }
+
+    [Fact]
+    public void AMoveThatOutlastsItsTimeoutThrows()
+    {
+        using var controller = new ControllerSimulation("COM38", 1);
+        using var motor = new IxvaniaInspectorHeightMotor();
+        motor.Initialize(Port(38));
+        Assert.Throws<TimeoutException>(() => motor.Move(20, MotorDriveMode.Relative, MotorDirection.Positive, 5, new Time.Seconds(0.5)));
+        Assert.True(controller[1].IsMoving);
+        Assert.False(motor.IsRunning);
+    }
 }
