@@ -82,7 +82,7 @@ public class GenericHttpSampleMover : MotorDriver
     private bool SendCommand(string command, Time timeout, float? speed = null, float? destinationPosition = null)
     {
         var task = _client.PostAsync(_uri, SerializeContent(new CommandData(command, speed, destinationPosition)));
-        task.Wait(timeout.TimeSpan);
+        if (!task.Wait(timeout.TimeSpan)) throw new TimeoutException($"No answer to {command} within {timeout}");
         // A non-success HTTP status throws HttpRequestException instead of returning false.
         task.Result.EnsureSuccessStatusCode();
         var json = task.Result.Content.ReadAsStringAsync().Result;

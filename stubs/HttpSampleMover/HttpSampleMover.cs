@@ -2,7 +2,8 @@
 // {"command":"start"|"stop"|"move","speed":0..1,"destinationPosition":-1..1}, answered with {"status":"ok"|"error",
 // "message":...,"id":...}. It keeps a position that integrates the speed (units per second) while started and jumps to
 // the destination on a move; a speed or destination out of range or an unknown command is answered with "error", any
-// other path with 404. Start: dotnet run --project stubs/HttpSampleMover -- 4301   (URI http://127.0.0.1:4301/mover)
+// other path with 404. AnswerDelay (ms, the second start argument) makes it a slow server that answers each command late.
+// Start: dotnet run --project stubs/HttpSampleMover -- 4301 [delayMs]   (URI http://127.0.0.1:4301/mover)
 using System.Diagnostics;
 using System.Net;
 using System.Text;
@@ -32,6 +33,8 @@ public sealed class HttpSampleMover : IDisposable
 
     public string Uri { get; }
 
+    public TimeSpan AnswerDelay { get; set; }
+
     public bool Running { get { lock (_lock) return _running; } }
 
     public double Position
@@ -57,6 +60,7 @@ public sealed class HttpSampleMover : IDisposable
                 continue;
             }
             var body = await new StreamReader(context.Request.InputStream).ReadToEndAsync();
+            await Task.Delay(AnswerDelay);
             var (status, message) = Execute(JsonNode.Parse(body)?.AsObject());
             var id = Interlocked.Increment(ref _commands).ToString();
             var answer = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(new { status, message, id }));
@@ -100,6 +104,7 @@ public sealed class HttpSampleMover : IDisposable
     public static void Main(string[] args)
     {
         using var mover = new HttpSampleMover(args.Length > 0 ? int.Parse(args[0]) : 4301);
+        mover.AnswerDelay = TimeSpan.FromMilliseconds(args.Length > 1 ? int.Parse(args[1]) : 0);
         Console.WriteLine($"sample mover at {mover.Uri}; Ctrl+C ends");
         var last = "";
         while (true)

@@ -41,4 +41,14 @@ public class SampleMoverTests
         wrongPath.Initialize(Args(("Host", server.Uri + "/x")));
         Assert.Throws<HttpRequestException>(() => wrongPath.Stop());
     }
+
+    [Fact]
+    public void HttpMoverGivesUpWhenTheServerAnswersAfterTheTimeout()
+    {
+        using var server = new HttpSampleMover(4304) { AnswerDelay = TimeSpan.FromSeconds(3) };
+        using var mover = new GenericHttpSampleMover();
+        mover.Initialize(Args(("Host", server.Uri)));
+        Assert.Throws<TimeoutException>(() => mover.Move(0, MotorDriveMode.Continuous, MotorDirection.Positive, 0.5f, new Time.Seconds(0.5)));
+        Assert.False(mover.IsRunning);
+    }
 }
