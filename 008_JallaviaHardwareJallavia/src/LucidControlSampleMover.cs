@@ -109,9 +109,10 @@ public class LucidControlSampleMover : BaseConveyor
         else
         {
             Logger.Error("Identify Failed");
-            // A failed Identify closes the port but does not throw, so Initialize still returns
-            // normally.
+            // A failed Identify closes the port and fails Initialize, like a port that does not
+            // open.
             LucidControlDeviceHolder.Instance.CloseDeviceOnPort(_comport); //device doesnt work :(
+            throw new ArgumentException("Failed to identify device: PORT=" + _comport);
         }
     }
 

@@ -1,7 +1,8 @@
 // Start command of the LucidControl module stand-in (see SimulatedModule.cs):
 //   dotnet run --project stubs/LucidControlModule -- --class AO4 [--type 0x1100] [--snr 12345678]
-//       [--tcp 4101] [--serial COM11] [--in CH=VALUE ...]
-// --in sets an input in SI units (0/1, V, A, or kΩ for an RTD). Runs until Ctrl+C.
+//       [--tcp 4101] [--serial COM11] [--in CH=VALUE ...] [--faulty true]
+// --in sets an input in SI units (0/1, V, A, or kΩ for an RTD); --faulty true answers every request with an execution
+// error. Runs until Ctrl+C.
 using System.Globalization;
 using Stubs.LucidControlModule;
 
@@ -9,6 +10,7 @@ string moduleClass = "DO4";
 ushort? type = null;
 uint snr = 12345678;
 int? tcp = null;
+bool faulty = false;
 string? serial = null;
 var inputs = new List<(int Channel, double Value)>();
 for (int i = 0; i + 1 < args.Length; i += 2)
@@ -21,6 +23,7 @@ for (int i = 0; i + 1 < args.Length; i += 2)
         case "--snr": snr = uint.Parse(value); break;
         case "--tcp": tcp = int.Parse(value); break;
         case "--serial": serial = value; break;
+        case "--faulty": faulty = bool.Parse(value); break;
         case "--in":
             var parts = value.Split('=');
             inputs.Add((int.Parse(parts[0]), double.Parse(parts[1], CultureInfo.InvariantCulture)));
@@ -29,7 +32,7 @@ for (int i = 0; i + 1 < args.Length; i += 2)
     }
 }
 
-using var module = new SimulatedModule(moduleClass, type, snr);
+using var module = new SimulatedModule(moduleClass, type, snr) { Faulty = faulty };
 foreach (var (channel, value) in inputs)
 {
     module.SetInput(channel, value);

@@ -1,7 +1,8 @@
 // Stand-in for a LucidControl USB/TCP I/O module (classes DI4, DI8, DO4, DO8, AI4, AI8, AO4, RI4, RI8, DI4DO4): it
 // answers the module's binary request/reply protocol, as 001_ixberel speaks it, over TCP on 127.0.0.1 and over a
 // pseudo-terminal reached through a "COMn" link. Outputs and parameters keep what was written and are read back
-// re-encoded in the requested value type; inputs are values set by the start command or a test.
+// re-encoded in the requested value type; inputs are values set by the start command or a test. A faulty module
+// answers every request with an execution error.
 using System.Buffers.Binary;
 using System.Net;
 using System.Net.Sockets;
@@ -18,7 +19,7 @@ public sealed class SimulatedModule : IDisposable
 {
     private enum Kind { DI, DO, AI, AO, RI, DIDO }
 
-    private const byte Ok = 0x00, Nsup = 0xA0, InvLength = 0xB0, InvP2 = 0xB4, InvIoch = 0xB8, InvParam = 0xBA;
+    private const byte Ok = 0x00, Nsup = 0xA0, InvLength = 0xB0, InvP2 = 0xB4, InvIoch = 0xB8, InvParam = 0xBA, ErrExec = 0xD0;
 
     // class name -> class code, channels, kind, default type
     private static readonly Dictionary<string, (ushort Code, int Channels, Kind Kind, ushort Type)> Classes = new(StringComparer.OrdinalIgnoreCase)
@@ -93,6 +94,7 @@ public sealed class SimulatedModule : IDisposable
     public uint SerialNumber { get; }
     public int Channels { get; }
     public ushort FirmwareRevision { get; init; } = 0x0102;
+    public bool Faulty { get; set; }
 
     /// <summary>Each request and its reply, as sent on the wire.</summary>
     public event Action<byte[], byte[]>? Exchanged;
@@ -230,6 +232,7 @@ public sealed class SimulatedModule : IDisposable
         var data = frame[header..];
         lock (_lock)
         {
+            if (Faulty) return new[] { ErrExec, (byte)0 };
             var (status, payload) = opc switch
             {
                 0xC0 => (Ok, Identity()),

@@ -37,4 +37,13 @@ public class LucidControlSampleMoverTests
         mover.Stop();
         Assert.Equal(0, module.GetValue(3));
     }
+
+    [Fact]
+    public void InitializeFailsWhenTheModuleCannotBeIdentified()
+    {
+        using var module = new SimulatedModule("AO4", 0x1100) { Faulty = true }.AttachSerial("COM39");
+        using var mover = new LucidControlSampleMover();
+        Assert.Throws<ArgumentException>(() => mover.Initialize(Args(("comPort", "COM39"), ("isDigital", "false"), ("channelStartStop", "1"),
+            ("startValue", "0.015"), ("stopValue", "0.004"))));
+    }
 }
