@@ -101,7 +101,7 @@ public class RgbUsbCamera : Camera
         _camera.Read(_dataFrame);
 
         // The default ROI covers the whole row, e.g. "0-640" for a 640-column frame.
-        SpatialROI = arguments.GetValue("SpatialROI", $"0-{Frame!.Cols}");
+        SpatialROI = arguments.GetValue("SpatialROI", $"0-{_dataFrame.Cols}");
     }
 
     public override bool Shutter => State == StateType.Dark;
@@ -154,6 +154,7 @@ public class RgbUsbCamera : Camera
         RateKeeper.Reset();
         // Captures continuously on a background task so TakePicture can take the newest frame
         // without waiting on the device.
+        _cameraReader?.Dispose();
         _cameraReader = new CameraReader(_camera!);
         Task.Run(_cameraReader.Run);
         if (_modeOfOperation == CameraCaptureType.Linescan) {
@@ -186,8 +187,8 @@ public class RgbUsbCamera : Camera
                     TakePicture();
                 }
 
-                // In linescan, DataFromMat(0) reads row 0 of the current frame, not _startFrame.
-                callback.OnFrame(DataFromMat(0), PrecisionTime.UtcTicks,
+                // In linescan, each line is the middle row _startFrame of the current frame.
+                callback.OnFrame(DataFromMat(_startFrame), PrecisionTime.UtcTicks,
                                                  FrameNumber++);
             }
             else {
@@ -230,9 +231,8 @@ public class RgbUsbCamera : Camera
         if (frame != null) {
             long step = frame.Step();
             var ptr = (byte*) frame.Data;
-            // Points at the start of the row; the pixel loop below starts at column 0 and does not
-            // add _startOffset.
-            byte* p = ptr + (row * step);
+            // Points at the ROI start column of the row, e.g. column 10 of "10-640".
+            byte* p = ptr + (row * step) + _startOffset * sizeof(Vec3b);
             fixed (byte* res = _result.Data) {
                 for (var i = 0; i < _effectiveWidth; i++) {
                     // Pixels are 3-byte BGR and are written band-sequentially: each channel goes
@@ -253,8 +253,9 @@ public class RgbUsbCamera : Camera
     {
         if (_cameraReader != null && State == StateType.Light) {
             // Gets a new frame only while lit; in dark and white states Frame returns the
-            // synthetic references, so the frame is left unchanged.
-            _dataFrame = _cameraReader!.Get();
+            // synthetic references, so the frame is left unchanged. The ring slot is copied, as the
+            // reader overwrites it while the rows are still being sent.
+            _cameraReader!.Get().CopyTo(_dataFrame!);
         }
 
         _currentIndex = 0;
@@ -270,7 +271,8 @@ public class RgbUsbCamera : Camera
         private readonly Mat[] _dataFrames;
         private readonly VideoCapture _camera;
         private int _current = -1;
-        private bool _running = true;
+        private volatile bool _running = true;
+        private readonly ManualResetEventSlim _finished = new(false);
 
         public CameraReader(VideoCapture camera)
         {
@@ -286,12 +288,17 @@ public class RgbUsbCamera : Camera
 
         public void Run()
         {
-            while (_running) {
-                if (++_current >= _dataFrames.Length) {
-                    _current = 0;
-                }
+            try {
+                while (_running) {
+                    if (++_current >= _dataFrames.Length) {
+                        _current = 0;
+                    }
 
-                _camera.Read(_dataFrames[_current]);
+                    _camera.Read(_dataFrames[_current]);
+                }
+            }
+            finally {
+                _finished.Set();
             }
         }
 
@@ -309,6 +316,17 @@ public class RgbUsbCamera : Camera
         public void Stop()
         {
             _running = false;
+            // Waits for the read in progress, so the capture is not released or read by another
+            // reader while this one still reads from it.
+            _finished.Wait();
+        }
+
+        public void Dispose()
+        {
+            Stop();
+            foreach (var frame in _dataFrames) {
+                frame.Dispose();
+            }
         }
     }
     
@@ -337,20 +355,22 @@ public class RgbUsbCamera : Camera
         set {
             if (string.IsNullOrEmpty(value)) {
                 _startOffset = 0;
-                _endOffset = Frame!.Cols;
+                _endOffset = _dataFrame!.Cols;
             }
             else {
                 // Format is "start-end"; values are clamped to the frame, e.g. "-5-900" is not
                 // parsed, but "10-900" on 640 columns becomes 10-640.
                 _startOffset = Math.Max(0, int.Parse(value.Split("-")[0]));
-                _endOffset = Math.Min(Frame!.Cols, int.Parse(value.Split("-")[1]));
+                _endOffset = Math.Min(_dataFrame!.Cols, int.Parse(value.Split("-")[1]));
             }
 
             _effectiveWidth = _endOffset - _startOffset;
-            // Reference frames match the ROI width and the camera pixel type, so DataFromMat can
-            // read them like camera frames.
-            _darkFrame = new Mat(_dataFrame!.Rows, _effectiveWidth, _dataFrame.Type(), Scalar.Black);
-            _whiteFrame = new Mat(_dataFrame.Rows, _effectiveWidth, _dataFrame.Type(), Scalar.White);
+            // Reference frames match the camera frame size and pixel type, so DataFromMat reads
+            // them like camera frames.
+            _darkFrame?.Dispose();
+            _whiteFrame?.Dispose();
+            _darkFrame = new Mat(_dataFrame.Rows, _dataFrame.Cols, _dataFrame.Type(), Scalar.Black);
+            _whiteFrame = new Mat(_dataFrame.Rows, _dataFrame.Cols, _dataFrame.Type(), Scalar.White);
             // Three planes of _effectiveWidth pixels at DataSize bytes each, sized to match
             // _dataWidth.
             _result = new DataBuffer(_effectiveWidth * 3 * (int) DataSize);
