@@ -64,6 +64,7 @@ public class HySpexCoreScannerTableMotor : HySpexStepperTableMotor
         // Entries are separated by ';' and must match Sensor names exactly; Enum.Parse throws on
         // an unknown or blank entry, such as one left by a trailing ';'.
         var activeDevices = arguments.GetValue("activeDevices");
+        _activeSensors.Clear();
         if (!string.IsNullOrEmpty(activeDevices))
             foreach (var s in activeDevices.Split(';'))
                 _activeSensors.Add(Enum.Parse<Sensor>(s));
@@ -99,7 +100,7 @@ public class HySpexCoreScannerTableMotor : HySpexStepperTableMotor
         var start = startCallback;
         var stop = stopCallback;
 
-        var (totalDistance, compensationDistanceBW) = CalcDistance(busWidth);
+        var (compensationDistanceBW, totalDistance) = CalcDistance(speed);
          
          
         if (_activeSensors.Contains(Sensor.Sony))
@@ -140,52 +141,63 @@ public class HySpexCoreScannerTableMotor : HySpexStepperTableMotor
         }
 
         Task<HySpexLineProfiler.ProfilerData>? profilerTask = null;
-        if (_activeSensors.Contains(Sensor.SWIR))
+        try
         {
-            // The pass starts no closer than MinLength, even when lineScannersLocation plus the
-            // computed distance is smaller.
-            var endPosition = Math.Max(MinLength, _lineScannersLocation + totalDistance);
+            if (_activeSensors.Contains(Sensor.SWIR))
+            {
+                // The pass starts no closer than MinLength, even when lineScannersLocation plus the
+                // computed distance is smaller.
+                var endPosition = Math.Max(MinLength, _lineScannersLocation + totalDistance);
 
-            // Move PB from NSV to start position
-            start();
-            Move(endPosition, MotorDriveMode.Absolute, Direction.Inverse(), speed, timeout);
+                // Move PB from NSV to start position
+                start();
+                Move(endPosition, MotorDriveMode.Absolute, Direction.Inverse(), speed, timeout);
 
-            // Set after the move to the start position, so cameras 3 to 5 cannot be reported as in
-            // position during that move.
-            _togglePushBroom = true;
+                // Set after the move to the start position, so cameras 3 to 5 cannot be reported as in
+                // position during that move.
+                _togglePushBroom = true;
 
 
-            using var sourceToken = new CancellationTokenSource();
-            // The capture is started before the table moves, so profile lines are recorded for the
-            // whole pass.
-            if (_activeSensors.Contains(Sensor.Profile))
-                 profilerTask = _hySpexLineProfiler.CaptureOnTriggerAsync(sourceToken.Token);
+                using var sourceToken = new CancellationTokenSource();
+                // The capture is started before the table moves, so profile lines are recorded for the
+                // whole pass.
+                if (_activeSensors.Contains(Sensor.Profile))
+                     profilerTask = _hySpexLineProfiler.CaptureOnTriggerAsync(sourceToken.Token);
 
-            // Move PB to NSV/Offset 
-            var releaseEarlyBy = _lineScannersLocation - distanceRef - compensationDistanceBW; // NSV area 
-            Move(releaseEarlyBy, MotorDriveMode.Absolute, Direction.Inverse(), busWidth, timeout);
-              
-            // Cancelling ends the capture loop, and the task then returns the frames written so
-            // far.
-            sourceToken.Cancel();
+                // Move PB to NSV/Offset 
+                var releaseEarlyBy = _lineScannersLocation - distanceRef - compensationDistanceBW; // NSV area 
+                try
+                {
+                    Move(releaseEarlyBy, MotorDriveMode.Absolute, Direction.Inverse(), speed, timeout);
+                }
+                finally
+                {
+                    // Cancelling ends the capture loop, and the task then returns the frames written so
+                    // far.
+                    sourceToken.Cancel();
+                }
+            }
+
+            if (_disableCoalignment == false && _activeSensors.Contains(Sensor.Profile) && profilerTask != null)
+            {
+                // Waiting uses the scan's own cancellation token, so cancelling the scan stops this
+                // wait without waiting for the profiler.
+                profilerTask.Wait(token.Token);
+                var result = profilerTask.Result;
+                PostProcessing(result);
+            }
+            else
+            {
+                Logger.Debug("Skipping co-alignment");
+            }
         }
-
-        if (_disableCoalignment == false && _activeSensors.Contains(Sensor.Profile) && profilerTask != null)
+        finally
         {
-            // Waiting uses the scan's own cancellation token, so cancelling the scan stops this
-            // wait without waiting for the profiler.
-            profilerTask.Wait(token.Token);
-            var result = profilerTask.Result;
-            PostProcessing(result);
+            // Reset before stop() so cameras 3 to 5 no longer report as in position after the pass,
+            // also when a move or wait throws.
+            _togglePushBroom = false;
+            stop();
         }
-        else
-        {
-            Logger.Debug("Skipping co-alignment");
-        }
-
-        // Reset before stop() so cameras 3 to 5 no longer report as in position after the pass.
-        _togglePushBroom = false;
-        stop();
     }
 
     public override void Move(float location, MotorDriveMode driveMode, MotorDirection direction, float speed,

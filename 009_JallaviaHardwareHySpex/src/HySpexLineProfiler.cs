@@ -20,8 +20,11 @@ public class HySpexLineProfiler
 
     public void Configure(string binDir)
     {
-        // Calling Configure again releases the previous manager before a new one is created.
+        // Calling Configure again releases the previous manager, and its profiler, before a new one
+        // is created.
         _manager?.Dispose();
+        _profiler = null;
+        _binDir = null;
 
         var settingsFile = Path.Combine(_settingsFolder, SettingsFileName);
 
@@ -40,6 +43,8 @@ public class HySpexLineProfiler
         if (_profiler.init() != Profiler3D.ReturnCode.RC_SUCCESS)
         {
             Logger.Warn("Unable to initialize Line Profiler");
+            _profiler = null;
+            return;
         }
 
         _binDir = binDir;
@@ -62,7 +67,7 @@ public class HySpexLineProfiler
             writer = new ProfileWriter();
             if (writer.open(fileName) == false)
             {
-                Logger.Warn("Unable to open file: " + fileName);
+                throw new IOException("Unable to open file: " + fileName);
             }
 
             while (!cancellationToken.IsCancellationRequested)

@@ -13,7 +13,7 @@ namespace Jallavia.Hardware.HySpex;
 public class HySpexStepperTableMotor : MotorDriver
 {
     private static readonly NLog.Logger Logger = NLog.LogManager.GetCurrentClassLogger();
-    protected string AuxiliaryJsonFilePath;
+    protected static string AuxiliaryJsonFilePath;
 
     // Stage manager is static to avoid re-initializing all stages on cross run
     private static hyspex.StageManager _stageManager;
@@ -37,7 +37,7 @@ public class HySpexStepperTableMotor : MotorDriver
         // and its stages, so the new file is read from scratch.
         if ((_stageManager != null) && (newStageJson != AuxiliaryJsonFilePath))
         {
-            Dispose(false);
+            Dispose(true);
         }
 
         if (_stageManager is null)
@@ -60,7 +60,7 @@ public class HySpexStepperTableMotor : MotorDriver
                 Logger.Warn(ex, "Error reading stages");
                 // Clears the half-built manager so the next Initialize retries loading instead of
                 // using a partly detected set of stages.
-                Dispose(false);
+                Dispose(true);
                 throw;
             }
         }
@@ -100,6 +100,9 @@ public class HySpexStepperTableMotor : MotorDriver
         // SupportVerticalMovement.
         if (_translationStage == null)
         {
+            // Clears the manager, which has no translation stage, so the next Initialize detects the
+            // stages again.
+            Dispose(true);
             throw new StageNotFoundException(@"Unable to detect stage. Ensure that the stage is connected and that it is not in use by another application.");
         }
 
@@ -169,11 +172,16 @@ public class HySpexStepperTableMotor : MotorDriver
     }
 
     /// <summary>
-    /// Managed and finalizer paths do the same work. Because the manager is static, disposing any
-    /// instance, including through the finalizer, releases it for every instance.
+    /// Because the manager is static, disposing any instance releases it for every instance. The
+    /// finalizer path leaves the shared stages and manager alone, as other instances may still use them.
     /// </summary>
     protected void Dispose(bool freeManagedObjectsAlso)
     {
+        if (!freeManagedObjectsAlso)
+        {
+            return;
+        }
+
         _translationStage?.Dispose();
         _focusStage?.Dispose();
         _stageManager?.Dispose();
@@ -400,9 +408,7 @@ public class HySpexStepperTableMotor : MotorDriver
             var deceleration2 = 0.5 * deceleration * (tDcc * tDcc);
             var acceleration2 = 0.5 * acceleration * (tAcc * tAcc);
 
-            // The values are returned in the opposite order to the tuple names: the acceleration
-            // distance goes into the Deceleration slot.
-            return ((float)acceleration2, (float)deceleration2);
+            return ((float)deceleration2, (float)acceleration2);
 
         }
         public hyspex.Stage Stage => _stage;
