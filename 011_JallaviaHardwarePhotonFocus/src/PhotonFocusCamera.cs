@@ -269,10 +269,10 @@ namespace Jallavia.Hardware.PhotonFocus
                 Logger.Debug($"Entire spectral range outside of available wavelenghts, resetting to max values");
                 return;
             }
-            // If no wavelength lies above the low bound, the window runs to the last row.
+            // If no wavelength lies above the low bound, the last row is taken as the low edge.
             if (offsetYmin == -1)
             {
-                offsetYmin = Lib.HeightMax;
+                offsetYmin = Lib.HeightMax - 1;
                 Logger.Debug($"Failed to find spectral low: {spectralLow} index inclusion max to: {offsetYmin}");
             }
             // If no wavelength lies below the high bound, the window starts at row 0.
