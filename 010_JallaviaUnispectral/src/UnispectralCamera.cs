@@ -132,7 +132,7 @@ public class UnispectralCamera : Camera
             _isDisposed = true;
             if (disposing)
             {
-                _lib.Dispose();
+                _lib?.Dispose();
                 try
                 {
                     _buffer = null;

@@ -127,7 +127,7 @@ public partial class UnispectralLib : IDisposable
         var waitString = "Warming up ";
 
         var n = 0;
-        while (CaptureLUT(_handle, 1, ptr) != 0)
+        while (CaptureLUT(_handle, 1, ptr) != 0 && !progress.Token.IsCancellationRequested)
         {
             if (n++ % 4 == 0)
                 waitString = "Warming up ";
@@ -139,7 +139,7 @@ public partial class UnispectralLib : IDisposable
 
         waitString = "Waiting for valid frame ";
         
-        while (frames[0,0,0] == ushort.MaxValue)
+        while (frames[0,0,0] == ushort.MaxValue && !progress.Token.IsCancellationRequested)
         {
             progress.InfoText = waitString;
             waitString += ".";
@@ -148,6 +148,7 @@ public partial class UnispectralLib : IDisposable
         }
 
         handle.Free();
+        progress.Token.ThrowIfCancellationRequested();
     }
 
     public void SetSpectralRoi(bool[] indicators /* assumes indicators.Length == NumberOfBands*/)
