@@ -200,27 +200,29 @@ public class SonyCameraTests : IDisposable
     [X64Fact]
     public void AnUnreadablePictureIsRefusedBeforeItsRowsAreCopied()
     {
-        var folder = Path.Join(Directory.GetCurrentDirectory(), "TestImages");
-        Directory.CreateDirectory(folder);
-        try
+        WithTestImage(camera =>
         {
-            File.WriteAllBytes(Path.Join(folder, "CAPTURED_IMAGE_00001.JPG"), [1, 2, 3]);
-            using var camera = new SonyCamera(new Runtime());
-            camera.Initialize(Args(("UseServerCameraForTest", true)));
             camera.OpenShutter();
             camera.PreCaptureFrames();
             var e = Assert.Throws<ApplicationException>(camera.CaptureFrame);
             Assert.Contains("9504x6336", e.Message);
             camera.PostCaptureFrames();
-        }
-        finally
-        {
-            Directory.Delete(folder, true);
-        }
+        });
     }
 
     [Fact]
     public void TestModeCopiesTheUsersImage()
+    {
+        WithTestImage(camera =>
+        {
+            camera.TakePicture();
+            Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(camera.LastDownloadedImageFilePath));
+            Assert.Empty(GlobalCameraEvents.Events);
+        });
+    }
+
+    // A camera in test mode whose picture is TestImages/CAPTURED_IMAGE_00001.JPG of three bytes, no JPEG.
+    private static void WithTestImage(Action<SonyCamera> use)
     {
         var folder = Path.Join(Directory.GetCurrentDirectory(), "TestImages");
         Directory.CreateDirectory(folder);
@@ -229,9 +231,7 @@ public class SonyCameraTests : IDisposable
             File.WriteAllBytes(Path.Join(folder, "CAPTURED_IMAGE_00001.JPG"), [1, 2, 3]);
             using var camera = new SonyCamera(new Runtime());
             camera.Initialize(Args(("UseServerCameraForTest", true)));
-            camera.TakePicture();
-            Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(camera.LastDownloadedImageFilePath));
-            Assert.Empty(GlobalCameraEvents.Events);
+            use(camera);
         }
         finally
         {
