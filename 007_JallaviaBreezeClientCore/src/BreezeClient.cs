@@ -330,8 +330,7 @@ namespace Jallavia.Breeze.Client.Core
                     throw new Exception("Object border is not supported for prediction mode " + nameof(PredictionMode.ObjectToPixelsPipeline));
                 }
                 
-                var response = SendToServer(new StartPredictCommand {IncludeObjectShape = includeObjectShape});
-                return response;
+                return SendToServer(new StartPredictCommand {IncludeObjectShape = includeObjectShape});
             }
             catch (Exception)
             {
