@@ -511,17 +511,17 @@ namespace Jallavia.Breeze.Client.Core
                             {
                                 // Malformed lines, timeouts and callback exceptions are all
                                 // swallowed here, so one bad event never ends the loop.
-                                var line = RuntimeEvent.FromJson(reader.ReadLine());
-                                switch (line.Event)
+                                var runtimeEvent = RuntimeEvent.FromJson(reader.ReadLine());
+                                switch (runtimeEvent.Event)
                                 {
                                     case "PredictionObject":
                                         // Requires WorkflowSetup to be loaded; otherwise the
                                         // NullReferenceException is swallowed and the object is
                                         // dropped.
-                                        _onPredictionObject?.Invoke(PredictionObject.FromJson(line.Message, WorkflowSetup.ObjectFormat));
+                                        _onPredictionObject?.Invoke(PredictionObject.FromJson(runtimeEvent.Message, WorkflowSetup.ObjectFormat));
                                         break;
                                     case "Error":
-                                        _onErrorEventHandler.Invoke(new RuntimeException(line));
+                                        _onErrorEventHandler.Invoke(new RuntimeException(runtimeEvent));
                                         break;
                                 }
                             }
