@@ -221,8 +221,7 @@ public class SolravioCamera : Camera
 
         // Set PixelFormat
         var pixelFormat = _solravioClient.GetPixelFormat().First(p => p.DataSize == arguments.GetValue("PixelFormat", "short").ToLower());
-        var setPixelFormat = pixelFormat;
-        _solravioClient.SetPixelFormat(setPixelFormat);
+        _solravioClient.SetPixelFormat(pixelFormat);
 
         // Set spectral ROI
         SpectralROI = arguments.GetValue("SpectralRoi", "1");

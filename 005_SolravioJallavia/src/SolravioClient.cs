@@ -201,8 +201,7 @@ namespace Solravio.Jallavia
 
             if (response.IsSuccessStatusCode)
             {
-                var responseBody = response.Content.ReadAsStringAsync().ConfigureAwait(false).GetAwaiter().GetResult();
-                return responseBody;
+                return response.Content.ReadAsStringAsync().ConfigureAwait(false).GetAwaiter().GetResult();
             }
             else
             {
