@@ -125,8 +125,8 @@ namespace Solravio.Jallavia
             var endpoint = $"/api/controls/binning/{direction}";
             
             // The body is a bare JSON number, not an object.
-            var json2 = new StringContent(value.ToString(), Encoding.UTF8, "application/json");
-            var response = _httpClient.PostAsync(endpoint, json2).ConfigureAwait(false).GetAwaiter().GetResult();
+            var json = new StringContent(value.ToString(), Encoding.UTF8, "application/json");
+            var response = _httpClient.PostAsync(endpoint, json).ConfigureAwait(false).GetAwaiter().GetResult();
             if (!response.IsSuccessStatusCode)
             {
                 throw new SolravioClientException(response);
@@ -245,8 +245,8 @@ namespace Solravio.Jallavia
             {
                 throw new SolravioClientException(response);
             }
-            var range = JsonSerializer.Deserialize<ControlsDto>(response.Content.ReadAsStringAsync().ConfigureAwait(false).GetAwaiter().GetResult(), _jsonOptions);
-            return range.Format.Range;
+            var controlInfo = JsonSerializer.Deserialize<ControlsDto>(response.Content.ReadAsStringAsync().ConfigureAwait(false).GetAwaiter().GetResult(), _jsonOptions);
+            return controlInfo.Format.Range;
         }
 
         public float GetFramerate()
@@ -363,14 +363,14 @@ namespace Solravio.Jallavia
                 // DataSize comes from the leading bit count in the description, for example
                 // "16-bit ..." gives "short". Any description that does not start with 8, 16, 24
                 // or 32 fails the whole list.
-                var attr = p.Description.Split("-bit")[0];
-                p.DataSize = attr switch
+                var bitCount = p.Description.Split("-bit")[0];
+                p.DataSize = bitCount switch
                 {
                     "8" => "byte",
                     "16" => "short",
                     "24" => "int",
                     "32" => "int",
-                    _ => throw new SolravioClientException($"Argument out of range: {attr}")
+                    _ => throw new SolravioClientException($"Argument out of range: {bitCount}")
                 };
             });
             return formatList;
