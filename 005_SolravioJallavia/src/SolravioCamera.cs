@@ -266,14 +266,14 @@ public class SolravioCamera : Camera
         // FrameSize does not resize it.
         _frameBuffer = new DataBuffer(_cameraFrameReader.FrameSize, 0);
         // Skip some frames (remove intensity spike on connect)
-        var x = 0;
+        var skippedFrames = 0;
         // The first 20 frames after connecting are read and thrown away.
-        for (; x < 20; x++)
+        for (; skippedFrames < 20; skippedFrames++)
         {
             _cameraFrameReader.ReadFrameToBuffer(_frameBuffer);
         }
         
-        Logger.Debug($"Skipped {x} frames - compensate for intensity spike when connecting new data stream");
+        Logger.Debug($"Skipped {skippedFrames} frames - compensate for intensity spike when connecting new data stream");
     }
 
     public override void CaptureFrame()
