@@ -234,8 +234,8 @@ namespace Sony
 
         public DeviceProperty[] GetAllDeviceProperties()
         {
-            SCRSDK.CrDevicePropertyCode[] allCodesExceptUnknown = Enum.GetValues<SCRSDK.CrDevicePropertyCode>(); // all values starting with zero index
-            return _sonyLibraryHandle.Lib.GetDeviceProperties(_cameraConnection!.Handle.Get(), allCodesExceptUnknown);
+            SCRSDK.CrDevicePropertyCode[] allCodes = Enum.GetValues<SCRSDK.CrDevicePropertyCode>(); // all values starting with zero index
+            return _sonyLibraryHandle.Lib.GetDeviceProperties(_cameraConnection!.Handle.Get(), allCodes);
         }
         public int GetBatteryPercentageRemaining()
         {
