@@ -308,7 +308,7 @@ namespace Sony
             LastDownloadedImageFilePath = string.Empty;
             PushShutterButtonDown();
             // 2e6 / 1000 = 2000 ms between shutter down and up.
-            Waiting.WaitPrecisely(TimeSpan.FromMilliseconds((double)this.IntegrationTime / (double)1000));
+            Waiting.WaitPrecisely(TimeSpan.FromMilliseconds((double)this.IntegrationTime / 1000));
             LetShutterButtonUp();
             // Set by the CrWarning_Exposure_Started warning in _cameraEvents_OnWarning.
             Waiting.WaitRoughlyUntil<SonyCamera>(cam => cam.HasCapturedImage, this, TimeSpan.FromSeconds(10), "Camera Image Capture");
