@@ -57,9 +57,9 @@ namespace Sony
         {
 
             // The native call fills a buffer with a fixed capacity of 256.
-            CustomMarshalling.CStringOutParameter sb = new(256);
-            RawSonySdk.GetSdkVersion(ref sb);
-            return sb.ToString();
+            CustomMarshalling.CStringOutParameter version = new(256);
+            RawSonySdk.GetSdkVersion(ref version);
+            return version.ToString();
         }
 
         public List<SonyCameraDeviceInfo> ListDetectedCameras();
