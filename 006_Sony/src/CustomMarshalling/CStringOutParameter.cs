@@ -42,13 +42,13 @@ namespace CustomMarshalling {
         /// unmanaged.size chars.
         /// </summary>
         public unsafe static CStringOutParameter ConvertToManaged(CStringOutParameterUnmanaged unmanaged) {
-            CStringOutParameter c = new CStringOutParameter(256) {
+            CStringOutParameter managed = new CStringOutParameter(256) {
                 Buffer = ArrayMarshaller<char, char>.AllocateContainerForManagedElements(unmanaged.buffer, unmanaged.size),
                 Size = unmanaged.size,
             };
             ArrayMarshaller<char, char>.GetUnmanagedValuesSource(unmanaged.buffer, unmanaged.size)
-                .CopyTo(ArrayMarshaller<char, char>.GetManagedValuesDestination(c.Buffer));
-            return c;
+                .CopyTo(ArrayMarshaller<char, char>.GetManagedValuesDestination(managed.Buffer));
+            return managed;
         }
 
         public unsafe static void Free(CStringOutParameterUnmanaged unmanaged) {

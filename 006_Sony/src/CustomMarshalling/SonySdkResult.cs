@@ -38,7 +38,7 @@ namespace CustomMarshalling {
         /// <summary>
         /// The message is an inline fixed buffer, so no native memory needs releasing.
         /// </summary>
-        public static void Free(SonyErrorUnmanaged c) {
+        public static void Free(SonyErrorUnmanaged unmanaged) {
         }
 
         internal unsafe ref struct SonyErrorUnmanaged {
