@@ -30,7 +30,7 @@ namespace Jallavia.Hardware.PhotonFocus
         private int _imageHeight;
         private int _imageWidth;
         private int _halfRows;
-        private int _columnSize;
+        private int _rowSize;
         private GCHandle _pinnedDataBuffer;
         private string DeviceType { get; set; } = "";
 
@@ -648,8 +648,8 @@ namespace Jallavia.Hardware.PhotonFocus
             _imageHeight = ImageHeight;
             _imageWidth = ImageWidth;
             _halfRows = _imageHeight / 2;
-            _columnSize = _imageWidth * (int) DataSize;
-            _dataFlipBuffer = new byte[_columnSize];
+            _rowSize = _imageWidth * (int) DataSize;
+            _dataFlipBuffer = new byte[_rowSize];
         }
 
         private byte[] _dataFlipBuffer = Array.Empty<byte>();
@@ -676,20 +676,20 @@ namespace Jallavia.Hardware.PhotonFocus
             var data = dataBuffer.Data;
             var tick = 0;
             var topStart = 0;
-            // Rows are _columnSize bytes (image width times bytes per pixel), and there are
+            // Rows are _rowSize bytes (image width times bytes per pixel), and there are
             // _imageHeight of them, one per band. Row r swaps with row _imageHeight-1-r; with an
             // odd height the middle row stays in place.
-            var bottomStart = _columnSize * (_imageHeight - 1); // first + last row - data is only byte[] - columns are imageHeight bytes long but rows are imageWidth * dataSize bytes wide
+            var bottomStart = _rowSize * (_imageHeight - 1); // first + last row - data is only byte[] - columns are imageHeight bytes long but rows are imageWidth * dataSize bytes wide
             while (tick < _halfRows)
             {
                 // _dataFlipBuffer holds exactly one row and is reallocated in SetImageSize
                 // whenever the row size may have changed.
-                Buffer.BlockCopy(data, topStart, _dataFlipBuffer, 0, _columnSize); // store top
-                Buffer.BlockCopy(data, bottomStart, data, topStart, _columnSize); // bottom to top
-                Buffer.BlockCopy(_dataFlipBuffer, 0, data, bottomStart, _columnSize); // top to bottom
+                Buffer.BlockCopy(data, topStart, _dataFlipBuffer, 0, _rowSize); // store top
+                Buffer.BlockCopy(data, bottomStart, data, topStart, _rowSize); // bottom to top
+                Buffer.BlockCopy(_dataFlipBuffer, 0, data, bottomStart, _rowSize); // top to bottom
                 ++tick;
-                topStart += _columnSize;
-                bottomStart -= _columnSize;
+                topStart += _rowSize;
+                bottomStart -= _rowSize;
             }
         }
 
