@@ -674,20 +674,20 @@ namespace Jallavia.Hardware.PhotonFocus
         public void FlipBandsInFrameBuffer(DataBuffer dataBuffer)
         {
             var data = dataBuffer.Data;
-            var tick = 0;
+            var row = 0;
             var topStart = 0;
             // Rows are _rowSize bytes (image width times bytes per pixel), and there are
             // _imageHeight of them, one per band. Row r swaps with row _imageHeight-1-r; with an
             // odd height the middle row stays in place.
             var bottomStart = _rowSize * (_imageHeight - 1); // first + last row - data is only byte[] - columns are imageHeight bytes long but rows are imageWidth * dataSize bytes wide
-            while (tick < _halfRows)
+            while (row < _halfRows)
             {
                 // _dataFlipBuffer holds exactly one row and is reallocated in SetImageSize
                 // whenever the row size may have changed.
                 Buffer.BlockCopy(data, topStart, _dataFlipBuffer, 0, _rowSize); // store top
                 Buffer.BlockCopy(data, bottomStart, data, topStart, _rowSize); // bottom to top
                 Buffer.BlockCopy(_dataFlipBuffer, 0, data, bottomStart, _rowSize); // top to bottom
-                ++tick;
+                ++row;
                 topStart += _rowSize;
                 bottomStart -= _rowSize;
             }
