@@ -206,7 +206,7 @@ namespace Jallavia.Hardware.PhotonFocus
         public PhotonFocusCamera(IRuntime runtime) : base(runtime)
         {
         }
-        protected static string[] GetAvailableDevices(CommandArgs a)
+        protected static string[] GetAvailableDevices(CommandArgs args)
         {
             var availableIps = PhotonFocusLib.GetAvailableIps();
             var available = new String[availableIps.Count];
@@ -358,8 +358,8 @@ namespace Jallavia.Hardware.PhotonFocus
             DeviceType = arguments.GetValue("CameraType", "");
             // The IP address is the last space-separated token, which matches the "GigE Camera -
             // <ip>" names from GetAvailableDevices.
-            var dT = DeviceType.Split(" ");
-            var ipAddr = dT[^1];
+            var deviceTypeParts = DeviceType.Split(" ");
+            var ipAddr = deviceTypeParts[^1];
             Logger.Info($"Connecting to camera at: {ipAddr}");
             Lib = PhotonFocusLib.Instance(ipAddr);
             
@@ -512,12 +512,12 @@ namespace Jallavia.Hardware.PhotonFocus
             Lib.MRoiEnabled = false;
             while (h < totHeight)
             {
-                var p = Lib.GetSpectralRoiFromIndex(SegmentIndex++);
-                for (var i = p.startIndex; i < p.startIndex + p.totalSegmentHeight; ++i)
+                var segment = Lib.GetSpectralRoiFromIndex(SegmentIndex++);
+                for (var i = segment.startIndex; i < segment.startIndex + segment.totalSegmentHeight; ++i)
                 {
                     output[i] = "1";
                 }
-                h += p.totalSegmentHeight;
+                h += segment.totalSegmentHeight;
             }
             // enable it again (we always keep mroi enabled)
             Lib.MRoiEnabled = true;
@@ -567,18 +567,18 @@ namespace Jallavia.Hardware.PhotonFocus
                     Lib.Width = Lib.WidthMax;
                     return;
                 }
-                List<int> vs = value
+                List<int> bounds = value
                     .Split("-")
                     .Select(int.Parse)
                     .ToList();
-                int offX = vs[0];
+                int offX = bounds[0];
                 if (offX % Lib.GetOffsetXInc() != 0)
                 {
                     throw new CodedException(CodedMessage.PhotonFocusSpatialRoiError,
                         $"Starting X position must be in increments of {Lib.GetOffsetXInc()}");
                 }
 
-                int width = vs[1] - offX;
+                int width = bounds[1] - offX;
                 if (Lib.WidthMax < width)
                 {
                     throw new CodedException(CodedMessage.PhotonFocusSpatialRoiError,
