@@ -214,7 +214,7 @@ namespace Jallavia.Hardware.PhotonFocus.Cameras
             public string Type { get; } = "RedEye";
             public string SerialNo { get; } = "N/A";
             public string DetectorSerialNo { get; } = "N/A";
-            public string SpectralGraphSerialNo { get; } = "N/A";
+            public string SpectrographSerialNo { get; } = "N/A";
 
             public InnoSpecDeviceInfo()
             {
@@ -232,7 +232,7 @@ namespace Jallavia.Hardware.PhotonFocus.Cameras
                     if (deviceTable.TryGetValue("detector_serialno", out var detectorSerialNo))
                         DetectorSerialNo = detectorSerialNo.ToString()!;
                     if (deviceTable.TryGetValue("spectrograph_serial", out var spectrographSerialNo))
-                        SpectralGraphSerialNo = spectrographSerialNo.ToString()!;
+                        SpectrographSerialNo = spectrographSerialNo.ToString()!;
                 }
             }
         }
