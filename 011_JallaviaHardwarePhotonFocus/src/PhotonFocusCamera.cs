@@ -30,7 +30,7 @@ namespace Jallavia.Hardware.PhotonFocus
         private int _imageHeight;
         private int _imageWidth;
         private int _halfRows;
-        private int _columnSize;
+        private int _rowSize;
         private GCHandle _pinnedDataBuffer;
         private string DeviceType { get; set; } = "";
 
@@ -206,7 +206,7 @@ namespace Jallavia.Hardware.PhotonFocus
         public PhotonFocusCamera(IRuntime runtime) : base(runtime)
         {
         }
-        protected static string[] GetAvailableDevices(CommandArgs a)
+        protected static string[] GetAvailableDevices(CommandArgs args)
         {
             var availableIps = PhotonFocusLib.GetAvailableIps();
             var available = new String[availableIps.Count];
@@ -358,8 +358,8 @@ namespace Jallavia.Hardware.PhotonFocus
             DeviceType = arguments.GetValue("CameraType", "");
             // The IP address is the last space-separated token, which matches the "GigE Camera -
             // <ip>" names from GetAvailableDevices.
-            var dT = DeviceType.Split(" ");
-            var ipAddr = dT[^1];
+            var deviceTypeParts = DeviceType.Split(" ");
+            var ipAddr = deviceTypeParts[^1];
             Logger.Info($"Connecting to camera at: {ipAddr}");
             Lib = PhotonFocusLib.Instance(ipAddr);
             
@@ -512,12 +512,12 @@ namespace Jallavia.Hardware.PhotonFocus
             Lib.MRoiEnabled = false;
             while (h < totHeight)
             {
-                var p = Lib.GetSpectralRoiFromIndex(SegmentIndex++);
-                for (var i = p.startIndex; i < p.startIndex + p.totalSegmentHeight; ++i)
+                var segment = Lib.GetSpectralRoiFromIndex(SegmentIndex++);
+                for (var i = segment.startIndex; i < segment.startIndex + segment.totalSegmentHeight; ++i)
                 {
                     output[i] = "1";
                 }
-                h += p.totalSegmentHeight;
+                h += segment.totalSegmentHeight;
             }
             // enable it again (we always keep mroi enabled)
             Lib.MRoiEnabled = true;
@@ -567,18 +567,18 @@ namespace Jallavia.Hardware.PhotonFocus
                     Lib.Width = Lib.WidthMax;
                     return;
                 }
-                List<int> vs = value
+                List<int> bounds = value
                     .Split("-")
                     .Select(int.Parse)
                     .ToList();
-                int offX = vs[0];
+                int offX = bounds[0];
                 if (offX % Lib.GetOffsetXInc() != 0)
                 {
                     throw new CodedException(CodedMessage.PhotonFocusSpatialRoiError,
                         $"Starting X position must be in increments of {Lib.GetOffsetXInc()}");
                 }
 
-                int width = vs[1] - offX;
+                int width = bounds[1] - offX;
                 if (Lib.WidthMax < width)
                 {
                     throw new CodedException(CodedMessage.PhotonFocusSpatialRoiError,
@@ -648,8 +648,8 @@ namespace Jallavia.Hardware.PhotonFocus
             _imageHeight = ImageHeight;
             _imageWidth = ImageWidth;
             _halfRows = _imageHeight / 2;
-            _columnSize = _imageWidth * (int) DataSize;
-            _dataFlipBuffer = new byte[_columnSize];
+            _rowSize = _imageWidth * (int) DataSize;
+            _dataFlipBuffer = new byte[_rowSize];
         }
 
         private byte[] _dataFlipBuffer = Array.Empty<byte>();
@@ -674,22 +674,22 @@ namespace Jallavia.Hardware.PhotonFocus
         public void FlipBandsInFrameBuffer(DataBuffer dataBuffer)
         {
             var data = dataBuffer.Data;
-            var tick = 0;
+            var row = 0;
             var topStart = 0;
-            // Rows are _columnSize bytes (image width times bytes per pixel), and there are
+            // Rows are _rowSize bytes (image width times bytes per pixel), and there are
             // _imageHeight of them, one per band. Row r swaps with row _imageHeight-1-r; with an
             // odd height the middle row stays in place.
-            var bottomStart = _columnSize * (_imageHeight - 1); // first + last row - data is only byte[] - columns are imageHeight bytes long but rows are imageWidth * dataSize bytes wide
-            while (tick < _halfRows)
+            var bottomStart = _rowSize * (_imageHeight - 1); // first + last row - data is only byte[] - columns are imageHeight bytes long but rows are imageWidth * dataSize bytes wide
+            while (row < _halfRows)
             {
                 // _dataFlipBuffer holds exactly one row and is reallocated in SetImageSize
                 // whenever the row size may have changed.
-                Buffer.BlockCopy(data, topStart, _dataFlipBuffer, 0, _columnSize); // store top
-                Buffer.BlockCopy(data, bottomStart, data, topStart, _columnSize); // bottom to top
-                Buffer.BlockCopy(_dataFlipBuffer, 0, data, bottomStart, _columnSize); // top to bottom
-                ++tick;
-                topStart += _columnSize;
-                bottomStart -= _columnSize;
+                Buffer.BlockCopy(data, topStart, _dataFlipBuffer, 0, _rowSize); // store top
+                Buffer.BlockCopy(data, bottomStart, data, topStart, _rowSize); // bottom to top
+                Buffer.BlockCopy(_dataFlipBuffer, 0, data, bottomStart, _rowSize); // top to bottom
+                ++row;
+                topStart += _rowSize;
+                bottomStart -= _rowSize;
             }
         }
 
