@@ -91,14 +91,7 @@ public class HySpexCoreScannerTableMotor : HySpexStepperTableMotor
 
     public override void Scan(MotorDriver.ScanDto scanDto)
     {
-        // Only some of the deconstructed values are used below; the copies give them shorter
-        // names.
-        var (scanName, scanLength, d, busWidth, speedRef, timeoutRef, startCallback, stopCallback, timeoutTimeRef, getForceCancellation, token, sideIlluminations) = scanDto;
-        var distanceRef = d;
-        var speed = speedRef;
-        var timeout = timeoutTimeRef;
-        var start = startCallback;
-        var stop = stopCallback;
+        var (scanName, scanLength, distanceRef, busWidth, speed, timeoutRef, start, stop, timeout, getForceCancellation, token, sideIlluminations) = scanDto;
 
         var (compensationDistanceBW, totalDistance) = CalcDistance(speed);
          
@@ -183,8 +176,7 @@ public class HySpexCoreScannerTableMotor : HySpexStepperTableMotor
                 // Waiting uses the scan's own cancellation token, so cancelling the scan stops this
                 // wait without waiting for the profiler.
                 profilerTask.Wait(token.Token);
-                var result = profilerTask.Result;
-                PostProcessing(result);
+                PostProcessing(profilerTask.Result);
             }
             else
             {

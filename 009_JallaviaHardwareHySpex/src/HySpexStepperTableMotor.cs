@@ -80,7 +80,7 @@ public class HySpexStepperTableMotor : MotorDriver
             for (uint i = 0; i < stageCount; i++)
             {
                 var stage = _stageManager.getStageByIndex(i);
-                var ret = stage.getType(out var type);
+                _ = stage.getType(out var type);
 
                 // Any stage whose type is not "focus" becomes the translation stage. With several
                 // such stages, the last one detected wins.
@@ -286,10 +286,10 @@ public class HySpexStepperTableMotor : MotorDriver
         {
             get
             {
-                bool res;
-                var returnCode =  _stage.isMoving(out res);
+                bool isMoving;
+                var returnCode =  _stage.isMoving(out isMoving);
                 if (returnCode == hyspex.ReturnCode.SUCCESS)
-                    return res;
+                    return isMoving;
 
                 Logger.Warn($"Stage isMoving command failed with: {returnCode}");
                 // A failed status query is treated as not moving, which ends the wait in
@@ -405,10 +405,10 @@ public class HySpexStepperTableMotor : MotorDriver
             var tDcc = deltaV / deceleration;
             // Distance d = v²/(2a) from rest. For example, 10 mm/s at 50 mm/s² gives t = 0.2 s and
             // d = 1 mm.
-            var deceleration2 = 0.5 * deceleration * (tDcc * tDcc);
-            var acceleration2 = 0.5 * acceleration * (tAcc * tAcc);
+            var decelerationDistance = 0.5 * deceleration * (tDcc * tDcc);
+            var accelerationDistance = 0.5 * acceleration * (tAcc * tAcc);
 
-            return ((float)deceleration2, (float)acceleration2);
+            return ((float)decelerationDistance, (float)accelerationDistance);
 
         }
         public hyspex.Stage Stage => _stage;
