@@ -29,7 +29,7 @@ public class UnispectralCamera : Camera
 
     #region Static methods
 
-    public static string[] GetAvailableDevices(CommandArgs b)
+    public static string[] GetAvailableDevices(CommandArgs arguments)
     {
         return new List<string> { "Monarch II" }.ToArray();
     }
@@ -84,11 +84,11 @@ public class UnispectralCamera : Camera
         var timestamp = PrecisionTime.UtcTicks;
         if (State.Equals(StateType.ClosingShutter) || State.Equals(StateType.WhiteReference)) //Take reference
         {
-            var max_val = State.Equals(StateType.ClosingShutter)
+            var referenceValue = State.Equals(StateType.ClosingShutter)
                 ? DarkReferenceValue
                 : MaxSignal * 0.9f;
 
-            Array.Fill(_referenceArray, (ushort) max_val);
+            Array.Fill(_referenceArray, (ushort) referenceValue);
 
             Buffer.BlockCopy(_referenceArray, 0, _buffer.Data, 0, _referenceArray.Length*sizeof(ushort));
             OnFrameCallback.OnFrame(_buffer, timestamp, _currentFrame, 0, 0);
@@ -100,7 +100,7 @@ public class UnispectralCamera : Camera
         _lib.Capture(_imageBuffer);
 
         var widthLength = ImageWidth * 2 /*Bytes*/;
-        var numImages = widthLength * ImageLines;
+        var planeLength = widthLength * ImageLines;
         
         for (var i = 0; i < ImageLines; i++)
         {
@@ -108,7 +108,7 @@ public class UnispectralCamera : Camera
 
             for (var j = 0; j < ImageHeight; j++)
             {
-                Buffer.BlockCopy(_imageBuffer, lengthOffsetSource + numImages * j, _buffer.Data, j * widthLength,
+                Buffer.BlockCopy(_imageBuffer, lengthOffsetSource + planeLength * j, _buffer.Data, j * widthLength,
                                  widthLength);
             }
 
