@@ -11,7 +11,7 @@ public class InnoSpecCamera : Camera
 {
     private bool _isDisposed;
     private readonly Wrapper _wrapper;
-    private string _wavelength;
+    private string _wavelengths;
 
     public static string[] GetAvailableDevices(CommandArgs arguments)
     {
@@ -34,7 +34,7 @@ public class InnoSpecCamera : Camera
 
     public override int ImageHeight => _wrapper.FrameWidth;
 
-    public override string Wavelengths => _wavelength;
+    public override string Wavelengths => _wavelengths;
 
     public override float MaxSignal => 16383.0f;
 
@@ -122,7 +122,7 @@ public class InnoSpecCamera : Camera
             if (i > 0) sb.Append(';');
             sb.Append($"{a + b * i + c * i * i + d * i * i * i:F1}");
         }
-        _wavelength = sb.ToString();
+        _wavelengths = sb.ToString();
     }
     #endregion
 

@@ -73,8 +73,8 @@ public partial class StepperTableNtMotor : MotorDriver
         // An acceleration time of zero or below falls back to 200 ms, which also keeps the
         // division defined.
         var tacc = accTime > 0 ? accTime : 200d; // Default to 200 ms.
-        var val = (int)(Math.Pow(3000 / ((delta / tacc) + 11.7), 2));
-        return Math.Max(1, Math.Min(65535, val));
+        var ramp = (int)(Math.Pow(3000 / ((delta / tacc) + 11.7), 2));
+        return Math.Max(1, Math.Min(65535, ramp));
     }
 
     /// <summary>
@@ -222,7 +222,7 @@ public partial class StepperTableNtMotor : MotorDriver
         MotorOperation(() => _motor.SetPositionType((int)PositionType.Relative), "PositionType");
         MotorOperation(() => _motor.SetSteps(10000), "Steps"); // Always overwritten by move.
         MotorOperation(() => _motor.SetDirectionReverse(false), "DirectionReverse");
-        MotorOperation(() => _motor.SetDirection(0), "Direction"); // Always overwritten by move.
+        MotorOperation(() => _motor.SetDirection((int)DriverDirection.Left), "Direction"); // Always overwritten by move.
         MotorOperation(() => _motor.SetStartFrequency(500d), "StartFrequency");
         MotorOperation(() => _motor.SetMaxFrequency(5000), "MaxFrequency"); // Always overwritten by move.
         MotorOperation(() => _motor.SetRamp(7694), "Ramp");

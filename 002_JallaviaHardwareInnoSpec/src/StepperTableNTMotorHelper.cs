@@ -19,14 +19,14 @@ namespace Jallavia.Hardware.InnoSpec
         /// <summary>
         /// Throws when the element is missing or not an integer; callers get no default.
         /// </summary>
-        private static int Parse(XElement x, string name) => int.Parse(x.Element(name).Value);
+        private static int Parse(XElement element, string name) => int.Parse(element.Element(name).Value);
 
         /// <summary>
         /// Factory setting for all possible motor combinations.
         /// </summary>
         public record FactorySetting(int Id, int SpeedMax, int DistancePerTurn)
         {
-            public FactorySetting(XElement x) : this(Parse(x, "ID"), Parse(x, "SpeedMax"), Parse(x, "DistancePerTurn")) { }
+            public FactorySetting(XElement element) : this(Parse(element, "ID"), Parse(element, "SpeedMax"), Parse(element, "DistancePerTurn")) { }
         }
 
 
@@ -151,7 +151,7 @@ namespace Jallavia.Hardware.InnoSpec
             // message.
             try { err = motor.ErrorMessageString; }
             catch { err = "None"; }
-            return new Exception($"{"SMCI"}: {message}\nMotor driver error: {err}");
+            return new Exception($"SMCI: {message}\nMotor driver error: {err}");
         }
     }
 }
