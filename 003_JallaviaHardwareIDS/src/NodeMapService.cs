@@ -32,12 +32,12 @@ namespace Jallavia.Hardware.IDS
         {
             // With a fixed increment the value is rounded down to a multiple of it, then clamped
             // to [Minimum, Maximum]. Example: increment 0.5, value 3.7 gives 3.5. Otherwise
-            // incLogic is the value itself, so value % value is 0 and only clamping applies.
-            var incLogic = node?.IncrementType() == NodeIncrementType.FixedIncrement 
+            // increment is the value itself, so value % value is 0 and only clamping applies.
+            var increment = node?.IncrementType() == NodeIncrementType.FixedIncrement 
                 ? node.Increment() : value;
             // When the value is 0 the increment fallback is also 0, and the guard keeps the modulo
             // from being used.
-            node?.SetValue(Math.Max(Math.Min(incLogic != 0 ? value - (value % incLogic) : value, node.Maximum()),
+            node?.SetValue(Math.Max(Math.Min(increment != 0 ? value - (value % increment) : value, node.Maximum()),
                 node.Minimum()));
         }
 
@@ -45,9 +45,9 @@ namespace Jallavia.Hardware.IDS
         {
             // Same rounding as the float overload, done in float. Example: increment 4, value 1030
             // gives 1028, which is then clamped and truncated to int.
-            float incLogic = node?.IncrementType() == NodeIncrementType.FixedIncrement 
+            float increment = node?.IncrementType() == NodeIncrementType.FixedIncrement 
                 ? node.Increment() : value;
-            node?.SetValue((int)Math.Max(Math.Min(incLogic != 0 ? value - value % incLogic : value, (float)node.Maximum()),
+            node?.SetValue((int)Math.Max(Math.Min(increment != 0 ? value - value % increment : value, (float)node.Maximum()),
                 (float)node.Minimum()));
         }
 
@@ -100,7 +100,7 @@ namespace Jallavia.Hardware.IDS
                     FindNode<EnumerationNode>(nodeName).SetCurrentEntry(enumValue);
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 Logger.Error("Error getting value for " + nodeName);
                 throw;
@@ -127,7 +127,7 @@ namespace Jallavia.Hardware.IDS
                 SetNewNodeMap();
                 return FindNode<T>(nodeName, true);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 Logger.Error("Error getting value for " + nodeName);
                 throw;
@@ -181,7 +181,7 @@ namespace Jallavia.Hardware.IDS
                 SetNewNodeMap();
                 action.Invoke();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 Logger.Error("Error Set Action for " + nodeName);
                 throw;
@@ -241,7 +241,7 @@ namespace Jallavia.Hardware.IDS
                 Logger.Error("Error getting value for " + nodeName);
                 throw new CodedException(CodedMessage.IDSError, "Could not get value for " + nodeName);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 Logger.Error("Error getting value for " + nodeName);
                 throw;
@@ -263,7 +263,7 @@ namespace Jallavia.Hardware.IDS
             {
                 return this.NodeMap.HasNode(nodeName);
             }
-            catch(Exception ex)
+            catch(Exception)
             {
                 
             }
@@ -293,7 +293,7 @@ namespace Jallavia.Hardware.IDS
                     node = FindNode<Node>(propName);
                 }
             }
-            catch (Exception ex) when (!isRetry)
+            catch (Exception) when (!isRetry)
             {
                 SetNewNodeMap();
                 return GetDataTypeSettings(propName, true);
