@@ -51,31 +51,31 @@ namespace Basler
                 if (File.Exists(_wavelengthFile))
                 {
                     var lines = File.ReadAllLines(_wavelengthFile);
-                    // Sampling stride into the file; with 1024 lines and 256 bands, s is 4 and
-                    // lines 0, 4, 8... are used. If the file has fewer lines than bands, s is 0
+                    // Sampling stride into the file; with 1024 lines and 256 bands, stride is 4 and
+                    // lines 0, 4, 8... are used. If the file has fewer lines than bands, stride is 0
                     // and every band repeats the first line.
-                    var s = lines.Length / numBands;
+                    var stride = lines.Length / numBands;
 
                     for (var i = 0; i < numBands; i++)
                     {
                         if (i > 0) wave.Append(';');
-                        var loc = i * s;
+                        var lineIndex = i * stride;
                         // Commas become dots so a file written with a decimal comma yields
                         // dot-separated decimals; an out-of-range index leaves that band empty
                         // rather than throwing.
-                        wave.Append(loc < lines.Length ? lines[loc].Replace(',', '.') : "");
+                        wave.Append(lineIndex < lines.Length ? lines[lineIndex].Replace(',', '.') : "");
                     }
                 }
                 else
                 {
                     //assumes 360 as first and 1000 as end
-                    double temp = 640d / numBands;
+                    double step = 640d / numBands;
                     for (var i = 0; i < numBands; i++)
                     {
                         if (i > 0) wave.Append(';');
                         // Evenly spaced fallback; with 640 bands the step is 1.0, giving 360.0,
                         // 361.0 ... 999.0, so the last band never reaches 1000.
-                        wave.Append((Math.Round(360 + (temp * i), 1)).ToString(CultureInfo.InvariantCulture));
+                        wave.Append((Math.Round(360 + (step * i), 1)).ToString(CultureInfo.InvariantCulture));
                     }
                 }
 
@@ -146,10 +146,10 @@ namespace Basler
         {
             _wavelengthFile = arguments.GetValue("WavelengthFile", "wavelength.csv");
             string cameraType = arguments.GetValueOrThrowException("CameraType");
-            string[] cameraTypeLong = cameraType.Split(" ");
+            string[] cameraTypeParts = cameraType.Split(" ");
             // The serial number is taken as the last space-separated token, which is the format
             // CleanCameraName produces.
-            string cameraSerialNumber = cameraTypeLong[^1];
+            string cameraSerialNumber = cameraTypeParts[^1];
 
             // Create a new camera object.
             _camera = new Pylon.Camera(cameraSerialNumber);

@@ -47,8 +47,8 @@ namespace Jallavia.Hardware.Basler.Cameras
         /// </summary>
         private float GetWavelengthForChannel(int bandNumber, int yBinning)
         {
-            var yOffset = _yOffset + bandNumber * yBinning + yBinning / 2.0f - 0.5f;
-            return _a * MathF.Pow(yOffset, 2) + _b * yOffset + _c;
+            var sensorRow = _yOffset + bandNumber * yBinning + yBinning / 2.0f - 0.5f;
+            return _a * MathF.Pow(sensorRow, 2) + _b * sensorRow + _c;
         }
 
         public ResononBaslerCamera(IRuntime runtime) : base(runtime)
@@ -77,17 +77,17 @@ namespace Jallavia.Hardware.Basler.Cameras
             _imagerData = ImagerInfos[imagerType];
 
             _camera.Parameters[PLCamera.UserDefinedValueSelector].SetValue(PLCamera.UserDefinedValueSelector.Value2);
-            var ads_a = (int)_camera.Parameters[PLCamera.UserDefinedValue].GetValue();
+            var aBits = (int)_camera.Parameters[PLCamera.UserDefinedValue].GetValue();
             // Values 2 to 4 hold the raw IEEE 754 bits of the calibration coefficients a, b and c.
-            _a = BitConverter.Int32BitsToSingle(ads_a);
+            _a = BitConverter.Int32BitsToSingle(aBits);
 
             _camera.Parameters[PLCamera.UserDefinedValueSelector].SetValue(PLCamera.UserDefinedValueSelector.Value3);
-            var ads_b = (int)_camera.Parameters[PLCamera.UserDefinedValue].GetValue();
-            _b = BitConverter.Int32BitsToSingle(ads_b);
+            var bBits = (int)_camera.Parameters[PLCamera.UserDefinedValue].GetValue();
+            _b = BitConverter.Int32BitsToSingle(bBits);
 
             _camera.Parameters[PLCamera.UserDefinedValueSelector].SetValue(PLCamera.UserDefinedValueSelector.Value4);
-            var ads_c = (int)_camera.Parameters[PLCamera.UserDefinedValue].GetValue();
-            _c = BitConverter.Int32BitsToSingle(ads_c);
+            var cBits = (int)_camera.Parameters[PLCamera.UserDefinedValue].GetValue();
+            _c = BitConverter.Int32BitsToSingle(cBits);
 
             _camera.Parameters[PLCamera.UserDefinedValueSelector].SetValue(PLCamera.UserDefinedValueSelector.Value5);
             var roi = BitConverter.GetBytes((int)_camera.Parameters[PLCamera.UserDefinedValue].GetValue());
