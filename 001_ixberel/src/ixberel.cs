@@ -385,17 +385,17 @@ namespace ixberel
         {
             IoReturn retVal;
             byte[] pAddressBytes = new byte[2];
-            byte  txP1 = 1;
+            byte  txP2 = 1;
 
             if (persistent == true)
             {
                 // Bit 7 of p2 marks the write as persistent, in both SetParam forms.
-                txP1 |= 0x80;
+                txP2 |= 0x80;
             }
             pAddressBytes = BitConverter.GetBytes(pAddress);
             if (BitConverter.IsLittleEndian == false)
                 Array.Reverse(pAddressBytes);
-            this.txCmd = new TxCmd(com, Opc.OPC_SETPARAM, channel, txP1, pAddressBytes);
+            this.txCmd = new TxCmd(com, Opc.OPC_SETPARAM, channel, txP2, pAddressBytes);
             this.txCmd.Transmit();
             this.rxCmd = new RxCmd(com);
             this.rxCmd.Receive();
@@ -409,18 +409,18 @@ namespace ixberel
             // Payload layout: the 2-byte little-endian address, then the parameter bytes.
             byte[] txData  = new byte[data.Length + 2];
             byte[] pAddressBytes = new byte[2];
-            byte txP1 = 0;
+            byte txP2 = 0;
                         
             if (persistent == true)
             {
-                txP1 |= 0x80;
+                txP2 |= 0x80;
             }
             pAddressBytes = BitConverter.GetBytes(pAddress);
             if (BitConverter.IsLittleEndian == false)
                 Array.Reverse(pAddressBytes);
             Array.Copy(pAddressBytes, 0, txData, 0, 2);
             Array.Copy(data, 0, txData, 2, data.Length);
-            this.txCmd = new TxCmd(com, Opc.OPC_SETPARAM, channel, txP1, txData);
+            this.txCmd = new TxCmd(com, Opc.OPC_SETPARAM, channel, txP2, txData);
             this.txCmd.Transmit();
             this.rxCmd = new RxCmd(com);
             this.rxCmd.Receive();
@@ -918,9 +918,9 @@ namespace ixberel
         public IoReturn InternGetParamTempCalibPoint(out UInt16 calibPoint)
         {
             IoReturn retVal;
-            byte[] txData = new byte[2];
+            byte[] rxData = new byte[2];
             Cmd c = new Cmd();
-            retVal = c.GetParam(this.com, (UInt16)LCGeneralParamAddress.TEMP_CALIB_POINT, 0, txData);
+            retVal = c.GetParam(this.com, (UInt16)LCGeneralParamAddress.TEMP_CALIB_POINT, 0, rxData);
 
             calibPoint = 0; // initializing calibPoint
             if (retVal == IoReturn.IO_RETURN_OK)
@@ -928,8 +928,8 @@ namespace ixberel
                 // The parameter is stored little-endian, so bytes are reversed only on big-endian
                 // hosts.
                 if (BitConverter.IsLittleEndian == false)
-                    Array.Reverse(txData);
-                calibPoint = BitConverter.ToUInt16(txData, 0);
+                    Array.Reverse(rxData);
+                calibPoint = BitConverter.ToUInt16(rxData, 0);
             }
             return retVal;                       
         }
@@ -957,16 +957,16 @@ namespace ixberel
         public IoReturn InternGetParamTempCoefficient0(out Int16 coeff)
         {
             IoReturn retVal;
-            byte[] txData = new byte[2];
+            byte[] rxData = new byte[2];
             Cmd c = new Cmd();
-            retVal = c.GetParam(this.com, (UInt16)LCGeneralParamAddress.TEMP_COEFF_0, 0, txData);
+            retVal = c.GetParam(this.com, (UInt16)LCGeneralParamAddress.TEMP_COEFF_0, 0, rxData);
             
             coeff = 0;
             if (retVal == IoReturn.IO_RETURN_OK)
             {
                 if (BitConverter.IsLittleEndian == false)
-                    Array.Reverse(txData);
-                coeff = BitConverter.ToInt16(txData, 0);
+                    Array.Reverse(rxData);
+                coeff = BitConverter.ToInt16(rxData, 0);
             }
             return retVal;
         }
@@ -994,16 +994,16 @@ namespace ixberel
         public IoReturn InternGetParamTempCoefficient1(out Int16 coeff)
         {
             IoReturn retVal;
-            byte[] txData = new byte[2];
+            byte[] rxData = new byte[2];
             Cmd c = new Cmd();
-            retVal = c.GetParam(this.com, (UInt16)LCGeneralParamAddress.TEMP_COEFF_1, 0, txData);
+            retVal = c.GetParam(this.com, (UInt16)LCGeneralParamAddress.TEMP_COEFF_1, 0, rxData);
 
             coeff = 0;
             if (retVal == IoReturn.IO_RETURN_OK)
             {
                 if (BitConverter.IsLittleEndian == false)
-                    Array.Reverse(txData);
-                coeff = BitConverter.ToInt16(txData, 0);
+                    Array.Reverse(rxData);
+                coeff = BitConverter.ToInt16(rxData, 0);
             }
             return retVal;
         }
@@ -1030,16 +1030,16 @@ namespace ixberel
         public IoReturn InternGetParamSysTemp(out UInt16 sysTemp)
         {
             IoReturn retVal;
-            byte[] txData = new byte[2];
+            byte[] rxData = new byte[2];
             Cmd c = new Cmd();
-            retVal = c.GetParam(this.com, (UInt16)LCGeneralParamAddress.SYS_TEMP, 0, txData);
+            retVal = c.GetParam(this.com, (UInt16)LCGeneralParamAddress.SYS_TEMP, 0, rxData);
 
             sysTemp = 0;
             if (retVal == IoReturn.IO_RETURN_OK)
             {
                 if (BitConverter.IsLittleEndian == false)
-                    Array.Reverse(txData);
-                sysTemp = BitConverter.ToUInt16(txData, 0);
+                    Array.Reverse(rxData);
+                sysTemp = BitConverter.ToUInt16(rxData, 0);
             }
             return retVal;
         }     
