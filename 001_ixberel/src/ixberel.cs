@@ -303,7 +303,6 @@ namespace ixberel
             Int32 i;
             Int32 j = 0;
             UInt32 channelMask = 0;
-            IoReturn retVal;
             byte channelMaskLower = 0;
             byte channelMaskHigher = 0;
                       
@@ -503,8 +502,7 @@ namespace ixberel
             this.txCmd.Transmit();
             this.rxCmd = new RxCmd(com);
             this.rxCmd.Receive();
-            IoReturn retVal = this.rxCmd.GetStatusCode();
-            return retVal;
+            return this.rxCmd.GetStatusCode();
         }
     }
 
@@ -639,7 +637,7 @@ namespace ixberel
             // Identify.
             if (this.id.validData == true)
             {
-                return (Int32)this.id.revisionFw;
+                return this.id.revisionFw;
             }
             else
             {
@@ -651,7 +649,7 @@ namespace ixberel
         {
             if (this.id.validData == true)
             {
-                return (Int16)this.id.revisionHw;
+                return this.id.revisionHw;
             }
             else
             {
