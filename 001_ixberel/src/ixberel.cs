@@ -579,7 +579,7 @@ namespace ixberel
 
         
         /// <summary>
-        /// These values match the numbers tested in GetDeviceClassName. Keep the two in step.
+        /// GetDeviceClassName tests the class code read by Identify against these values.
         /// </summary>
         public enum DeviceClass
         {            
@@ -685,25 +685,25 @@ namespace ixberel
         {
             if (this.id.validData == true)
             {
-                if (this.id.deviceClass == (UInt16)0)
+                if (this.id.deviceClass == (UInt16)DeviceClass.DI4)
                     return _descDI4;
-                else if (this.id.deviceClass == (UInt16)0x10)
+                else if (this.id.deviceClass == (UInt16)DeviceClass.DI8)
                     return _descDI8;
-                else if (this.id.deviceClass == (UInt16)0x100)
+                else if (this.id.deviceClass == (UInt16)DeviceClass.AI4)
                     return _descAI4;
-                else if (this.id.deviceClass == (UInt16)0x110)
+                else if (this.id.deviceClass == (UInt16)DeviceClass.AI8)
                     return _descAI8;
-                else if (this.id.deviceClass == (UInt16)0xA00)
+                else if (this.id.deviceClass == (UInt16)DeviceClass.RI4)
                     return _descRI4;
-                else if (this.id.deviceClass == (UInt16)0xA10)
+                else if (this.id.deviceClass == (UInt16)DeviceClass.RI8)
                     return _descRI8;
-                else if (this.id.deviceClass == (UInt16)0x1000)
+                else if (this.id.deviceClass == (UInt16)DeviceClass.DO4)
                     return _descDO4;
-                else if (this.id.deviceClass == (UInt16)0x1010)
+                else if (this.id.deviceClass == (UInt16)DeviceClass.DO8)
                     return _descDO8;
-                else if (this.id.deviceClass == (UInt16)0x1100)
+                else if (this.id.deviceClass == (UInt16)DeviceClass.AO4)
                     return _descAO4;
-                else if (this.id.deviceClass == (UInt16)0x4000)
+                else if (this.id.deviceClass == (UInt16)DeviceClass.DI4DO4)
                     return _descDI4DO4;
                 else return "Device Class invalid";
             }
@@ -791,7 +791,7 @@ namespace ixberel
             signalCommand = false;
             if (retVal == IoReturn.IO_RETURN_OK)
             {                
-                if ((flags[0] & 1) != 0)
+                if ((flags[0] & (byte)LCGeneralFlag.SIGNAL_COMMAND) != 0)
                     signalCommand = true;
             }
             return retVal;
