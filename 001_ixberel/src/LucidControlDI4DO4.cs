@@ -98,9 +98,7 @@ namespace ixberel
 				throw new ArgumentNullException("Invalid argument");
 			}
 			Cmd cmd = new Cmd();
-			IoReturn retVal = cmd.GetIo(this.com, channel, value);
-			
-			return retVal;
+			return cmd.GetIo(this.com, channel, value);
 		}
 
 		///<summary>
@@ -123,9 +121,7 @@ namespace ixberel
 			}
 
 			Cmd cmd = new Cmd();
-			IoReturn retVal = cmd.GetIo(this.com, channel, value);
-
-			return retVal;
+			return cmd.GetIo(this.com, channel, value);
 		}
 
 		///<summary>
@@ -160,9 +156,7 @@ namespace ixberel
 			}
 
 			Cmd cmd = new Cmd();
-			IoReturn retVal = cmd.GetIoGroup(this.com, channels, values);
-
-			return retVal;
+			return cmd.GetIoGroup(this.com, channels, values);
 		}
 
 		///<summary>
@@ -196,9 +190,7 @@ namespace ixberel
 			}
 
 			Cmd cmd = new Cmd();
-			IoReturn retVal = cmd.GetIoGroup(this.com, channels, values);
-
-			return retVal;
+			return cmd.GetIoGroup(this.com, channels, values);
 		}
 
 		///<summary>
@@ -223,9 +215,7 @@ namespace ixberel
 			}
 
 			Cmd cmd = new Cmd();
-			IoReturn retVal = cmd.SetIo(this.com, channel, value);
-
-			return retVal;
+			return cmd.SetIo(this.com, channel, value);
 		}
 
 		///<summary>
@@ -262,9 +252,7 @@ namespace ixberel
 			}
 
 			Cmd cmd = new Cmd();
-			IoReturn retVal = cmd.SetIoGroup(this.com, channels,  values);
-
-			return retVal;
+			return cmd.SetIoGroup(this.com, channels, values);
 		}
 
 		///<summary>
@@ -296,9 +284,9 @@ namespace ixberel
 			// The channel number selects the register block: inputs read DI_VALUE and outputs read
 			// DO_VALUE, with the same channel index in both cases.
 			if (channel < this.nrOfDIChannels)
-				retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_VALUE, (byte)channel, data);
+				retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_VALUE, channel, data);
 			else
-				retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_VALUE, (byte)channel, data);
+				retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_VALUE, channel, data);
 			// The caller's value is only updated on success. On failure it keeps its previous
 			// contents.
 			if (retVal == IoReturn.IO_RETURN_OK)
@@ -324,7 +312,7 @@ namespace ixberel
 				throw new System.ArgumentException("Channel out of range");
 			}
 			Cmd cmd = new Cmd();
-			return cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_VALUE, (byte)channel, persistent);
+			return cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_VALUE, channel, persistent);
 		}
 
 		///<summary>
@@ -351,7 +339,7 @@ namespace ixberel
 			// value.size bytes.
 			value.GetData(data, 0);
 			Cmd cmd = new Cmd();
-			return cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_VALUE, (byte)channel, persistent, data);
+			return cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_VALUE, channel, persistent, data);
 		}
 
 		///<summary>
@@ -372,7 +360,7 @@ namespace ixberel
 				throw new System.ArgumentException("Channel out of range");
 			}
 			Cmd cmd = new Cmd();
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_MODE, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_MODE, channel, data);
 			// Preset so the out parameter is assigned on every path. It stays INACTIVE on a failed
 			// read, or when the device returns a byte not listed below.
 			mode = LucidControlDI.LCDIMode.INACTIVE;
@@ -438,7 +426,7 @@ namespace ixberel
 					break;
 			}
 			Cmd cmd = new Cmd();
-			return cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_MODE, (byte)channel, persistent, data);
+			return cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_MODE, channel, persistent, data);
 		}
 
 		/// <summary>
@@ -459,7 +447,7 @@ namespace ixberel
 				throw new System.ArgumentException("Channel out of range");
 			}
 			Cmd cmd = new Cmd();
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_MODE, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_MODE, channel, data);
 			// A failed read, or an unknown code, reports INACTIVE.
 			mode = LucidControlDO.LCDOMode.INACTIVE;
 			if (retVal == IoReturn.IO_RETURN_OK)
@@ -516,7 +504,7 @@ namespace ixberel
 					break;
 			}
 			Cmd cmd = new Cmd();
-			return cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_MODE, (byte)channel, persistent, data);
+			return cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_MODE, channel, persistent, data);
 		}
 
 		/// <summary>
@@ -540,9 +528,9 @@ namespace ixberel
 			// The no-data SetParam overload is used here, so only address, channel and persistent
 			// flag are passed.
 			if (channel >= this.nrOfDIChannels)
-				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_MODE, (byte)channel, persistent);
+				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_MODE, channel, persistent);
 			else
-				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_MODE, (byte)channel, persistent);
+				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_MODE, channel, persistent);
 			return retVal;
 		}
 
@@ -567,9 +555,9 @@ namespace ixberel
 
 			Cmd cmd = new Cmd();
 			if (channel >= this.nrOfDIChannels)
-				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, (byte)channel, persistent);
+				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, channel, persistent);
 			else
-				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, (byte)channel, persistent);
+				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, channel, persistent);
 
 			return retVal;
 		}
@@ -592,7 +580,7 @@ namespace ixberel
 				throw new System.ArgumentException("Channel out of range");
 			}
 			Cmd cmd = new Cmd();
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, channel, data);
 			// Reported false when the read fails.
 			addCounter = false;
 			if (retVal == IoReturn.IO_RETURN_OK)
@@ -621,7 +609,7 @@ namespace ixberel
 			}
 			Cmd cmd = new Cmd();
 			// If this read fails, nothing is written and the read status is returned.
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, channel, data);
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
 				// Clears only bit 0x01, then sets it again if requested. For example, flags 0x06
@@ -634,7 +622,7 @@ namespace ixberel
 
 				// The whole byte is written back, so any change to the other bits between the read
 				// and this write is overwritten.
-				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, (byte)channel, persistent, data);
+				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, channel, persistent, data);
 			}
 			return retVal;
 		}
@@ -656,7 +644,7 @@ namespace ixberel
 				throw new System.ArgumentException("Channel out of range");
 			}
 			Cmd cmd = new Cmd();
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, channel, data);
 			resetCounterRead = false;
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
@@ -687,7 +675,7 @@ namespace ixberel
 			Cmd cmd = new Cmd();
 			// Read-modify-write. The bits 0x01 and 0x04 are preserved, and a failed read skips the
 			// write.
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, channel, data);
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
 				// Mask 0x02 becomes ~0x02 = 0xFD, so only that bit is cleared before it is
@@ -698,7 +686,7 @@ namespace ixberel
 				if (resetCounterRead)
 					data[0] |= 0x02;
 
-				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, (byte)channel, persistent, data);
+				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, channel, persistent, data);
 			}
 
 			return retVal;
@@ -721,7 +709,7 @@ namespace ixberel
 				throw new System.ArgumentException("Channel out of range");
 			}
 			Cmd cmd = new Cmd();
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, channel, data);
 			inverted = false;
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
@@ -751,7 +739,7 @@ namespace ixberel
 			}
 			Cmd cmd = new Cmd();
 			// Read-modify-write. A failed read means no write.
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, channel, data);
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
 				// Mask becomes 0xFB. For example, 0x03 with inverted true gives 0x07.
@@ -761,7 +749,7 @@ namespace ixberel
 				if (inverted)
 					data[0] |= 0x04;
 
-				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, (byte)channel, persistent, data);
+				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, channel, persistent, data);
 			}
 
 			return retVal;
@@ -785,7 +773,7 @@ namespace ixberel
 				throw new System.ArgumentException("Channel out of range");
 			}
 			Cmd cmd = new Cmd();
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_SCAN_TIME, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_SCAN_TIME, channel, data);
 			// Stays 0 when the read fails.
 			scanTime = 0;
 			if (retVal == IoReturn.IO_RETURN_OK)
@@ -816,7 +804,7 @@ namespace ixberel
 			IoReturn retVal;			
 			Cmd cmd = new Cmd();
 			// No value bytes are sent with this overload.
-			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_SCAN_TIME, (byte)channel, persistent);
+			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_SCAN_TIME, channel, persistent);
 			return retVal;
 		}	
 	
@@ -844,7 +832,7 @@ namespace ixberel
 			if (!BitConverter.IsLittleEndian)
 				Array.Reverse(data);
 			Cmd cmd = new Cmd();
-			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_SCAN_TIME, (byte)channel, persistent, data);
+			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_SCAN_TIME, channel, persistent, data);
 			return retVal;
 		}
 
@@ -866,7 +854,7 @@ namespace ixberel
 			}
 			Cmd cmd = new Cmd();
 			// Same 4-byte little-endian layout as the scan time register.
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_COUNT_TIME, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_COUNT_TIME, channel, data);
 			countTime = 0;
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
@@ -894,7 +882,7 @@ namespace ixberel
 			}
 			IoReturn retVal;			
 			Cmd cmd = new Cmd();
-			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_COUNT_TIME, (byte)channel, persistent);
+			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_COUNT_TIME, channel, persistent);
 
 			return retVal;
 		}
@@ -921,7 +909,7 @@ namespace ixberel
 			if (!BitConverter.IsLittleEndian)
 				Array.Reverse(data);
 			Cmd cmd = new Cmd();
-			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_COUNT_TIME, (byte)channel, persistent, data);
+			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_COUNT_TIME, channel, persistent, data);
 
 			return retVal;
 		}
@@ -944,7 +932,7 @@ namespace ixberel
 				throw new System.ArgumentException("Channel out of range");
 			}
 			Cmd cmd = new Cmd();
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, channel, data);
 			canCancel = false;
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
@@ -973,7 +961,7 @@ namespace ixberel
 			Cmd cmd = new Cmd();
 			// Read-modify-write. The retrigger and inverted bits are kept, and a failed read skips
 			// the write.
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, channel, data);
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
 				// Mask 0xFD clears only the cancel bit before it is optionally set.
@@ -983,7 +971,7 @@ namespace ixberel
 				if (canCancel)
 					data[0] |= 0x02;
 
-				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, (byte)channel, persistent, data);
+				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, channel, persistent, data);
 			}
 			return retVal;
 		}
@@ -1003,7 +991,7 @@ namespace ixberel
 				throw new System.ArgumentException("Channel out of range");
 			}
 			Cmd cmd = new Cmd();
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, channel, data);
 			canRetrigger = false;
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
@@ -1031,7 +1019,7 @@ namespace ixberel
 			}
 			Cmd cmd = new Cmd();
 			// Read-modify-write. A failed read returns its status with no write.
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, channel, data);
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
 				// Mask 0xFE. For example, 0x06 with canRetrigger true becomes 0x07.
@@ -1041,7 +1029,7 @@ namespace ixberel
 				if (canRetrigger)
 					data[0] |= 0x01;
 
-				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, (byte)channel, persistent, data);
+				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, channel, persistent, data);
 			}
 			return retVal;
 		}
@@ -1061,7 +1049,7 @@ namespace ixberel
 				throw new System.ArgumentException("Channel out of range");
 			}
 			Cmd cmd = new Cmd();
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, channel, data);
 			inverted = false;
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
@@ -1089,7 +1077,7 @@ namespace ixberel
 			}
 			Cmd cmd = new Cmd();
 			// Read-modify-write on the DO flag byte.
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, channel, data);
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
 				// Mask 0xFB keeps the cancel and retrigger bits.
@@ -1099,7 +1087,7 @@ namespace ixberel
 				if (inverted)
 					data[0] |= 0x04;
 
-				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, (byte)channel, persistent, data);
+				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, channel, persistent, data);
 			}
 			return retVal;
 		}
@@ -1122,7 +1110,7 @@ namespace ixberel
 				throw new System.ArgumentException("Channel out of range");
 			}
 			Cmd cmd = new Cmd();
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_CYCLE_TIME, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_CYCLE_TIME, channel, data);
 			cycleTime = 0;
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
@@ -1148,7 +1136,7 @@ namespace ixberel
 			}
 			IoReturn retVal;			
 			Cmd cmd = new Cmd();
-			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_CYCLE_TIME, (byte)channel, persistent);
+			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_CYCLE_TIME, channel, persistent);
 			return retVal;
 		}
 
@@ -1172,7 +1160,7 @@ namespace ixberel
 			if (!BitConverter.IsLittleEndian)
 				Array.Reverse(data);
 			Cmd cmd = new Cmd();
-			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_CYCLE_TIME, (byte)channel, persistent, data);
+			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_CYCLE_TIME, channel, persistent, data);
 			return retVal;
 		}
 
@@ -1194,7 +1182,7 @@ namespace ixberel
 				throw new System.ArgumentException("Channel out of range");
 			}
 			Cmd cmd = new Cmd();
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_DUTY_CYCLE, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_DUTY_CYCLE, channel, data);
 			// Stays 0 on a failed read.
 			dutyCycle = 0;
 			if (retVal == IoReturn.IO_RETURN_OK)
@@ -1222,7 +1210,7 @@ namespace ixberel
 			}
 			IoReturn retVal;			
 			Cmd cmd = new Cmd();
-			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_DUTY_CYCLE, (byte)channel, persistent);
+			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_DUTY_CYCLE, channel, persistent);
 
 			return retVal;
 		}
@@ -1249,7 +1237,7 @@ namespace ixberel
 			if (!BitConverter.IsLittleEndian)
 				Array.Reverse(data);
 			Cmd cmd = new Cmd();
-			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_DUTY_CYCLE, (byte)channel, persistent, data);
+			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_DUTY_CYCLE, channel, persistent, data);
 			return retVal;
 		}
 
@@ -1271,7 +1259,7 @@ namespace ixberel
 				throw new System.ArgumentException("Channel out of range");
 			}
 			Cmd cmd = new Cmd();
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_ON_HOLD, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_ON_HOLD, channel, data);
 			onHold = 0;
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
@@ -1298,7 +1286,7 @@ namespace ixberel
 			}
 			IoReturn retVal;			
 			Cmd cmd = new Cmd();
-			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_ON_HOLD, (byte)channel, persistent);
+			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_ON_HOLD, channel, persistent);
 			return retVal;
 		}
 
@@ -1324,7 +1312,7 @@ namespace ixberel
 			if (!BitConverter.IsLittleEndian)
 				Array.Reverse(data);
 			Cmd cmd = new Cmd();
-			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_ON_HOLD, (byte)channel, persistent, data);
+			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_ON_HOLD, channel, persistent, data);
 			return retVal;
 		}
 
@@ -1346,7 +1334,7 @@ namespace ixberel
 				throw new System.ArgumentException("Channel out of range");
 			}
 			Cmd cmd = new Cmd();
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_ON_DELAY, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_ON_DELAY, channel, data);
 			onDelay = 0;
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
@@ -1373,7 +1361,7 @@ namespace ixberel
 			}
 			IoReturn retVal;			
 			Cmd cmd = new Cmd();
-			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_ON_DELAY, (byte)channel, persistent);
+			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_ON_DELAY, channel, persistent);
 			return retVal;
 		}
 
@@ -1399,7 +1387,7 @@ namespace ixberel
 			if (!BitConverter.IsLittleEndian)
 				Array.Reverse(data);
 			Cmd cmd = new Cmd();
-			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_ON_DELAY, (byte)channel, persistent, data);
+			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_ON_DELAY, channel, persistent, data);
 			return retVal;
 		}
 
