@@ -368,19 +368,19 @@ namespace ixberel
 			{
 				// Wire codes: 0x00 inactive, 0x01 reflect, 0x10 rising edge, 0x11 falling edge,
 				// 0x20 count. SetParamMode must use the same table.
-				if (data[0] == 0x00)
+				if (data[0] == (byte)LucidControlDI.LCDIMode.INACTIVE)
 					mode = LucidControlDI.LCDIMode.INACTIVE;
 
-				if (data[0] == 0x01)
+				if (data[0] == (byte)LucidControlDI.LCDIMode.REFLECT_VALUE)
 					mode = LucidControlDI.LCDIMode.REFLECT_VALUE;
 
-				if (data[0] == 0x10)
+				if (data[0] == (byte)LucidControlDI.LCDIMode.RISING_EDGE)
 					mode = LucidControlDI.LCDIMode.RISING_EDGE;
 
-				if (data[0] == 0x11)
+				if (data[0] == (byte)LucidControlDI.LCDIMode.FALLING_EDGE)
 					mode = LucidControlDI.LCDIMode.FALLING_EDGE;
 
-				if (data[0] == 0x20)
+				if (data[0] == (byte)LucidControlDI.LCDIMode.COUNT)
 					mode = LucidControlDI.LCDIMode.COUNT;
 			}
 
@@ -410,19 +410,19 @@ namespace ixberel
 			switch (mode)
 			{
 				case LucidControlDI.LCDIMode.INACTIVE:
-					data[0] = 0x00;
+					data[0] = (byte)LucidControlDI.LCDIMode.INACTIVE;
 					break;
 				case LucidControlDI.LCDIMode.REFLECT_VALUE:
-					data[0] = 0x01;
+					data[0] = (byte)LucidControlDI.LCDIMode.REFLECT_VALUE;
 					break;
 				case LucidControlDI.LCDIMode.RISING_EDGE:
-					data[0] = 0x10;
+					data[0] = (byte)LucidControlDI.LCDIMode.RISING_EDGE;
 					break;
 				case LucidControlDI.LCDIMode.FALLING_EDGE:
-					data[0] = 0x11;
+					data[0] = (byte)LucidControlDI.LCDIMode.FALLING_EDGE;
 					break;
 				case LucidControlDI.LCDIMode.COUNT:
-					data[0] = 0x20;
+					data[0] = (byte)LucidControlDI.LCDIMode.COUNT;
 					break;
 			}
 			Cmd cmd = new Cmd();
@@ -453,16 +453,16 @@ namespace ixberel
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
 				// Output wire codes: 0x00 inactive, 0x01 reflect, 0x08 on/off, 0x0A cycle.
-				if (data[0] == 0x00)
+				if (data[0] == (byte)LucidControlDO.LCDOMode.INACTIVE)
 					mode = LucidControlDO.LCDOMode.INACTIVE;
 
-				if (data[0] == 0x01)
+				if (data[0] == (byte)LucidControlDO.LCDOMode.REFLECT_VALUE)
 					mode = LucidControlDO.LCDOMode.REFLECT_VALUE;
 
-				if (data[0] == 0x08)
+				if (data[0] == (byte)LucidControlDO.LCDOMode.ON_OFF)
 					mode = LucidControlDO.LCDOMode.ON_OFF;
 
-				if (data[0] == 0x0A)
+				if (data[0] == (byte)LucidControlDO.LCDOMode.CYCLE)
 					mode = LucidControlDO.LCDOMode.CYCLE;
 			}
 
@@ -491,16 +491,16 @@ namespace ixberel
 			switch (mode)
 			{
 				case LucidControlDO.LCDOMode.INACTIVE:
-					data[0] = 0x00;
+					data[0] = (byte)LucidControlDO.LCDOMode.INACTIVE;
 					break;
 				case LucidControlDO.LCDOMode.REFLECT_VALUE:
-					data[0] = 0x01;
+					data[0] = (byte)LucidControlDO.LCDOMode.REFLECT_VALUE;
 					break;
 				case LucidControlDO.LCDOMode.ON_OFF:
-					data[0] = 0x08;
+					data[0] = (byte)LucidControlDO.LCDOMode.ON_OFF;
 					break;
 				case LucidControlDO.LCDOMode.CYCLE:
-					data[0] = 0x0A;
+					data[0] = (byte)LucidControlDO.LCDOMode.CYCLE;
 					break;
 			}
 			Cmd cmd = new Cmd();
@@ -585,7 +585,7 @@ namespace ixberel
 			addCounter = false;
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
-				if ((data[0] & 0x01) != 0x00)
+				if ((data[0] & (byte)LucidControlDI.LCDIFlag.ADD_COUNTER) != 0x00)
 					addCounter = true;
 			}
 			return retVal;
@@ -614,11 +614,11 @@ namespace ixberel
 			{
 				// Clears only bit 0x01, then sets it again if requested. For example, flags 0x06
 				// with addCounter true become 0x07, and 0x07 with false becomes 0x06.
-				byte temp = 0x01;
-				temp = (byte)~temp;
-				data[0] &= temp;
+				byte clearMask = (byte)LucidControlDI.LCDIFlag.ADD_COUNTER;
+				clearMask = (byte)~clearMask;
+				data[0] &= clearMask;
 				if (addCounter)
-					data[0] |= 0x01;
+					data[0] |= (byte)LucidControlDI.LCDIFlag.ADD_COUNTER;
 
 				// The whole byte is written back, so any change to the other bits between the read
 				// and this write is overwritten.
@@ -649,7 +649,7 @@ namespace ixberel
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
 				// Reset-on-read is bit 0x02 of the DI flag byte.
-				if ((data[0] & 0x02) != 0x00)
+				if ((data[0] & (byte)LucidControlDI.LCDIFlag.RESET_COUNTER_READ) != 0x00)
 					resetCounterRead = true;
 			}
 			return retVal;
@@ -680,11 +680,11 @@ namespace ixberel
 			{
 				// Mask 0x02 becomes ~0x02 = 0xFD, so only that bit is cleared before it is
 				// optionally set again.
-				byte temp = 0x02;
-				temp = (byte)~temp;
-				data[0] &= temp;
+				byte clearMask = (byte)LucidControlDI.LCDIFlag.RESET_COUNTER_READ;
+				clearMask = (byte)~clearMask;
+				data[0] &= clearMask;
 				if (resetCounterRead)
-					data[0] |= 0x02;
+					data[0] |= (byte)LucidControlDI.LCDIFlag.RESET_COUNTER_READ;
 
 				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, channel, persistent, data);
 			}
@@ -714,7 +714,7 @@ namespace ixberel
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
 				// Input inversion is bit 0x04.
-				if ((data[0] & 0x04) != 0x00)
+				if ((data[0] & (byte)LucidControlDI.LCDIFlag.INVERTED) != 0x00)
 					inverted = true;
 			}
 			return retVal;
@@ -743,11 +743,11 @@ namespace ixberel
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
 				// Mask becomes 0xFB. For example, 0x03 with inverted true gives 0x07.
-				byte temp = 0x04;
-				temp = (byte)~temp;
-				data[0] &= temp;
+				byte clearMask = (byte)LucidControlDI.LCDIFlag.INVERTED;
+				clearMask = (byte)~clearMask;
+				data[0] &= clearMask;
 				if (inverted)
-					data[0] |= 0x04;
+					data[0] |= (byte)LucidControlDI.LCDIFlag.INVERTED;
 
 				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, channel, persistent, data);
 			}
@@ -937,7 +937,7 @@ namespace ixberel
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
 				// Can-cancel is bit 0x02 of the DO flag byte.
-				if ((data[0] & 0x02) != 0x00)
+				if ((data[0] & (byte)LucidControlDO.LCDOFlag.CAN_CANCEL) != 0x00)
 					canCancel = true;
 			}
 			return retVal;
@@ -965,11 +965,11 @@ namespace ixberel
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
 				// Mask 0xFD clears only the cancel bit before it is optionally set.
-				byte temp = 0x02;
-				temp = (byte)~temp;
-				data[0] &= temp;
+				byte clearMask = (byte)LucidControlDO.LCDOFlag.CAN_CANCEL;
+				clearMask = (byte)~clearMask;
+				data[0] &= clearMask;
 				if (canCancel)
-					data[0] |= 0x02;
+					data[0] |= (byte)LucidControlDO.LCDOFlag.CAN_CANCEL;
 
 				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, channel, persistent, data);
 			}
@@ -996,7 +996,7 @@ namespace ixberel
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
 				// Can-retrigger is bit 0x01 of the DO flag byte.
-				if ((data[0] & 0x01) != 0x00)
+				if ((data[0] & (byte)LucidControlDO.LCDOFlag.CAN_RETRIGGER) != 0x00)
 					canRetrigger = true;
 			}
 			return retVal;
@@ -1023,11 +1023,11 @@ namespace ixberel
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
 				// Mask 0xFE. For example, 0x06 with canRetrigger true becomes 0x07.
-				byte temp = 0x01;
-				temp = (byte)~temp;
-				data[0] &= temp;
+				byte clearMask = (byte)LucidControlDO.LCDOFlag.CAN_RETRIGGER;
+				clearMask = (byte)~clearMask;
+				data[0] &= clearMask;
 				if (canRetrigger)
-					data[0] |= 0x01;
+					data[0] |= (byte)LucidControlDO.LCDOFlag.CAN_RETRIGGER;
 
 				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, channel, persistent, data);
 			}
@@ -1054,7 +1054,7 @@ namespace ixberel
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
 				// Output inversion is bit 0x04, the same position as for inputs.
-				if ((data[0] & 0x04) != 0x00)
+				if ((data[0] & (byte)LucidControlDO.LCDOFlag.INVERTED) != 0x00)
 					inverted = true;
 			}
 			return retVal;
@@ -1081,11 +1081,11 @@ namespace ixberel
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
 				// Mask 0xFB keeps the cancel and retrigger bits.
-				byte temp = 0x04;
-				temp = (byte)~temp;
-				data[0] &= temp;
+				byte clearMask = (byte)LucidControlDO.LCDOFlag.INVERTED;
+				clearMask = (byte)~clearMask;
+				data[0] &= clearMask;
 				if (inverted)
-					data[0] |= 0x04;
+					data[0] |= (byte)LucidControlDO.LCDOFlag.INVERTED;
 
 				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, channel, persistent, data);
 			}
