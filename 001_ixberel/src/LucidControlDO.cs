@@ -263,16 +263,16 @@ namespace ixberel
             switch(mode)
             {
                 case LCDOMode.INACTIVE:
-                    data[0] = 0x00;
+                    data[0] = (byte)(LCDOMode.INACTIVE);
                     break;
                 case LCDOMode.REFLECT_VALUE:
-                    data[0] = 0x01;
+                    data[0] = (byte)(LCDOMode.REFLECT_VALUE);
                     break;
                 case LCDOMode.ON_OFF:
-                    data[0] = 0x08;
+                    data[0] = (byte)(LCDOMode.ON_OFF);
                     break;
                 case LCDOMode.CYCLE:
-                    data[0] = 0x0A;
+                    data[0] = (byte)(LCDOMode.CYCLE);
                     break;
             }
 
