@@ -922,21 +922,21 @@ namespace ixberel
         {
             if (id.validData)
             {
-                // These literals must stay equal to the DeviceType members. A code not listed
-                // gives "Not Identified" instead of throwing.
-                if (id.deviceType == 0x1000) return _descAI_0_5;
-                else if (id.deviceType == 0x1001) return _descAI_0_10;
-                else if (id.deviceType == 0x1002) return _descAI_0_12;
-                else if (id.deviceType == 0x1003) return _descAI_0_15;
-                else if (id.deviceType == 0x1004) return _descAI_0_20;
-                else if (id.deviceType == 0x1005) return _descAI_0_24;
-                else if (id.deviceType == 0x1010) return _descAI_5_5;
-                else if (id.deviceType == 0x1011) return _descAI_10_10;
-                else if (id.deviceType == 0x1012) return _descAI_12_12;
-                else if (id.deviceType == 0x1013) return _descAI_15_15;
-                else if (id.deviceType == 0x1014) return _descAI_20_20;
-                else if (id.deviceType == 0x1015) return _descAI_24_24;
-                else if (id.deviceType == 0x1110) return _descAI_0_20MA_500;
+                // A code that matches no DeviceType member gives "Not Identified" instead of
+                // throwing.
+                if (id.deviceType == (ushort)DeviceType.AI_0_5) return _descAI_0_5;
+                else if (id.deviceType == (ushort)DeviceType.AI_0_10) return _descAI_0_10;
+                else if (id.deviceType == (ushort)DeviceType.AI_0_12) return _descAI_0_12;
+                else if (id.deviceType == (ushort)DeviceType.AI_0_15) return _descAI_0_15;
+                else if (id.deviceType == (ushort)DeviceType.AI_0_20) return _descAI_0_20;
+                else if (id.deviceType == (ushort)DeviceType.AI_0_24) return _descAI_0_24;
+                else if (id.deviceType == (ushort)DeviceType.AI_5_5) return _descAI_5_5;
+                else if (id.deviceType == (ushort)DeviceType.AI_10_10) return _descAI_10_10;
+                else if (id.deviceType == (ushort)DeviceType.AI_12_12) return _descAI_12_12;
+                else if (id.deviceType == (ushort)DeviceType.AI_15_15) return _descAI_15_15;
+                else if (id.deviceType == (ushort)DeviceType.AI_20_20) return _descAI_20_20;
+                else if (id.deviceType == (ushort)DeviceType.AI_24_24) return _descAI_24_24;
+                else if (id.deviceType == (ushort)DeviceType.AI_0_20MA_500) return _descAI_0_20MA_500;
                 else return "Not Identified";
             }
             else
