@@ -37,17 +37,12 @@ namespace ixberel {
 		/// <summary> {@inheritDoc}
 		/// </summary>
 		public override int Write(byte[] data) {
-			// Holds the written count but is never read; the method returns data.Length once the
-			// whole buffer has been flushed.
-			int n = -1;
-
 			Debug.WriteLine("Enter Socket Write " + DateTime.Now);
 
 			try {
 				Stream stream = client.GetStream();
 				stream.Write(data, 0, data.Length);
 				stream.Flush();
-				n = data.Length;
 			} catch {
 				// Any failure, including a null client when Open was never called, surfaces to the
 				// caller only as this IOException.
