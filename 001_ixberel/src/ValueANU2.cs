@@ -31,15 +31,15 @@ namespace ixberel {
 		/// <summary> {@inheritDoc}
 		/// </summary>
 		internal override void GetData(byte[] data, int offset) {
-			byte[] b = System.BitConverter.GetBytes(value);
+			byte[] bytes = System.BitConverter.GetBytes(value);
 
 			// Frames are little-endian, so on a big-endian host the bytes are swapped; for example
 			// 0x1234 is sent as 0x34 then 0x12.
 			if (!System.BitConverter.IsLittleEndian)
-				Array.Reverse(b);
+				Array.Reverse(bytes);
 
 			// Copies exactly size bytes, so data needs at least offset plus two bytes.
-			Array.Copy(b, 0, data, offset, size);
+			Array.Copy(bytes, 0, data, offset, size);
 		}
 
 		/// <summary> {@inheritDoc}
@@ -47,13 +47,13 @@ namespace ixberel {
 		internal override void SetData(byte[] data, int offset) {
 			// Reads size bytes starting at offset; size is 2 here, which matches what ToUInt16
 			// needs.
-			byte[] b = new byte[size];
-			Array.Copy(data, offset, b, 0, size);
+			byte[] bytes = new byte[size];
+			Array.Copy(data, offset, bytes, 0, size);
 
 			if (!System.BitConverter.IsLittleEndian)
-				Array.Reverse(b);
+				Array.Reverse(bytes);
 
-			value = System.BitConverter.ToUInt16(b, 0);
+			value = System.BitConverter.ToUInt16(bytes, 0);
 		}
 
 		/// <summary>

@@ -62,30 +62,30 @@ namespace ixberel
         {
             // Big-endian hosts reverse the bytes first, so the output is little-endian on every
             // host.
-            byte[] a = BitConverter.GetBytes(value);
+            byte[] bytes = BitConverter.GetBytes(value);
 
             if (!BitConverter.IsLittleEndian)
             {
-                Array.Reverse(a);
+                Array.Reverse(bytes);
             }
 
             // Copies `size` bytes, which the default constructor set to 2. This throws if data has
             // fewer than 2 bytes after offset.
-            Array.Copy(a, 0, data, offset, size);
+            Array.Copy(bytes, 0, data, offset, size);
         }
 
         /* method to set value from serialized data */
         internal override void SetData(byte[] data, int offset)
         {
-            byte[] a = new byte[size];
-            Array.Copy(data, offset, a, 0, size);
+            byte[] bytes = new byte[size];
+            Array.Copy(data, offset, bytes, 0, size);
 
             if (!BitConverter.IsLittleEndian)
             {
-                Array.Reverse(a);
+                Array.Reverse(bytes);
             }
 
-            this.value = BitConverter.ToInt16(a, 0);
+            this.value = BitConverter.ToInt16(bytes, 0);
             this.current = this.CalcCurrent(value);
         }
 

@@ -62,29 +62,29 @@ namespace ixberel
         /* method to get value serialized */
         internal override void GetData(byte[] data, int offset)
         {
-            byte[] a = BitConverter.GetBytes(value);
+            byte[] bytes = BitConverter.GetBytes(value);
 
             if (!BitConverter.IsLittleEndian)
             {
-                Array.Reverse(a);
+                Array.Reverse(bytes);
             }
 
-            Array.Copy(a, 0, data, offset, size);
+            Array.Copy(bytes, 0, data, offset, size);
         }
 
         /* method to set value from serialized data */
         internal override void SetData(byte[] data, int offset)
         {
-            byte[] a = new byte[size];
-            Array.Copy(data, offset, a, 0, size);
+            byte[] bytes = new byte[size];
+            Array.Copy(data, offset, bytes, 0, size);
 
             if (!BitConverter.IsLittleEndian)
             {
-                Array.Reverse(a);
+                Array.Reverse(bytes);
             }
 
             // Decodes as unsigned, so bytes 0xFF 0xFF give 65535 and never a negative value.
-            this.value = BitConverter.ToUInt16(a, 0);
+            this.value = BitConverter.ToUInt16(bytes, 0);
             this.resistance = this.CalcResistance(value);
         }
 

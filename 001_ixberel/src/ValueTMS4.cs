@@ -62,14 +62,14 @@ namespace ixberel
         internal override void GetData(byte[] data, int offset)
         {
             // Four bytes, little-endian on every host, because big-endian hosts reverse first.
-            byte[] a = BitConverter.GetBytes(value);
+            byte[] bytes = BitConverter.GetBytes(value);
 
             if (!BitConverter.IsLittleEndian)
             {
-                Array.Reverse(a);
+                Array.Reverse(bytes);
             }
 
-            Array.Copy(a, 0, data, offset, size);
+            Array.Copy(bytes, 0, data, offset, size);
         }
 
         /* method to set value from serialized data */
@@ -77,15 +77,15 @@ namespace ixberel
         {
             // Throws if fewer than 4 bytes follow offset. The temperature is recomputed from the
             // decoded count.
-            byte[] a = new byte[size];
-            Array.Copy(data, offset, a, 0, size);
+            byte[] bytes = new byte[size];
+            Array.Copy(data, offset, bytes, 0, size);
 
             if (!BitConverter.IsLittleEndian)
             {
-                Array.Reverse(a);
+                Array.Reverse(bytes);
             }
 
-            this.value = BitConverter.ToInt32(a, 0);
+            this.value = BitConverter.ToInt32(bytes, 0);
             this.temperature = this.CalcTemperature(value);
         }
 
