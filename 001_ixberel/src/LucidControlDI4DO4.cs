@@ -98,9 +98,7 @@ namespace ixberel
 				throw new ArgumentNullException("Invalid argument");
 			}
 			Cmd cmd = new Cmd();
-			IoReturn retVal = cmd.GetIo(this.com, channel, value);
-			
-			return retVal;
+			return cmd.GetIo(this.com, channel, value);
 		}
 
 		///<summary>
@@ -123,9 +121,7 @@ namespace ixberel
 			}
 
 			Cmd cmd = new Cmd();
-			IoReturn retVal = cmd.GetIo(this.com, channel, value);
-
-			return retVal;
+			return cmd.GetIo(this.com, channel, value);
 		}
 
 		///<summary>
@@ -160,9 +156,7 @@ namespace ixberel
 			}
 
 			Cmd cmd = new Cmd();
-			IoReturn retVal = cmd.GetIoGroup(this.com, channels, values);
-
-			return retVal;
+			return cmd.GetIoGroup(this.com, channels, values);
 		}
 
 		///<summary>
@@ -196,9 +190,7 @@ namespace ixberel
 			}
 
 			Cmd cmd = new Cmd();
-			IoReturn retVal = cmd.GetIoGroup(this.com, channels, values);
-
-			return retVal;
+			return cmd.GetIoGroup(this.com, channels, values);
 		}
 
 		///<summary>
@@ -223,9 +215,7 @@ namespace ixberel
 			}
 
 			Cmd cmd = new Cmd();
-			IoReturn retVal = cmd.SetIo(this.com, channel, value);
-
-			return retVal;
+			return cmd.SetIo(this.com, channel, value);
 		}
 
 		///<summary>
@@ -262,9 +252,7 @@ namespace ixberel
 			}
 
 			Cmd cmd = new Cmd();
-			IoReturn retVal = cmd.SetIoGroup(this.com, channels,  values);
-
-			return retVal;
+			return cmd.SetIoGroup(this.com, channels, values);
 		}
 
 		///<summary>
@@ -296,9 +284,9 @@ namespace ixberel
 			// The channel number selects the register block: inputs read DI_VALUE and outputs read
 			// DO_VALUE, with the same channel index in both cases.
 			if (channel < this.nrOfDIChannels)
-				retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_VALUE, (byte)channel, data);
+				retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_VALUE, channel, data);
 			else
-				retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_VALUE, (byte)channel, data);
+				retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_VALUE, channel, data);
 			// The caller's value is only updated on success. On failure it keeps its previous
 			// contents.
 			if (retVal == IoReturn.IO_RETURN_OK)
@@ -324,7 +312,7 @@ namespace ixberel
 				throw new System.ArgumentException("Channel out of range");
 			}
 			Cmd cmd = new Cmd();
-			return cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_VALUE, (byte)channel, persistent);
+			return cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_VALUE, channel, persistent);
 		}
 
 		///<summary>
@@ -351,7 +339,7 @@ namespace ixberel
 			// value.size bytes.
 			value.GetData(data, 0);
 			Cmd cmd = new Cmd();
-			return cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_VALUE, (byte)channel, persistent, data);
+			return cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_VALUE, channel, persistent, data);
 		}
 
 		///<summary>
@@ -372,7 +360,7 @@ namespace ixberel
 				throw new System.ArgumentException("Channel out of range");
 			}
 			Cmd cmd = new Cmd();
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_MODE, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_MODE, channel, data);
 			// Preset so the out parameter is assigned on every path. It stays INACTIVE on a failed
 			// read, or when the device returns a byte not listed below.
 			mode = LucidControlDI.LCDIMode.INACTIVE;
@@ -380,19 +368,19 @@ namespace ixberel
 			{
 				// Wire codes: 0x00 inactive, 0x01 reflect, 0x10 rising edge, 0x11 falling edge,
 				// 0x20 count. SetParamMode must use the same table.
-				if (data[0] == 0x00)
+				if (data[0] == (byte)LucidControlDI.LCDIMode.INACTIVE)
 					mode = LucidControlDI.LCDIMode.INACTIVE;
 
-				if (data[0] == 0x01)
+				if (data[0] == (byte)LucidControlDI.LCDIMode.REFLECT_VALUE)
 					mode = LucidControlDI.LCDIMode.REFLECT_VALUE;
 
-				if (data[0] == 0x10)
+				if (data[0] == (byte)LucidControlDI.LCDIMode.RISING_EDGE)
 					mode = LucidControlDI.LCDIMode.RISING_EDGE;
 
-				if (data[0] == 0x11)
+				if (data[0] == (byte)LucidControlDI.LCDIMode.FALLING_EDGE)
 					mode = LucidControlDI.LCDIMode.FALLING_EDGE;
 
-				if (data[0] == 0x20)
+				if (data[0] == (byte)LucidControlDI.LCDIMode.COUNT)
 					mode = LucidControlDI.LCDIMode.COUNT;
 			}
 
@@ -422,23 +410,23 @@ namespace ixberel
 			switch (mode)
 			{
 				case LucidControlDI.LCDIMode.INACTIVE:
-					data[0] = 0x00;
+					data[0] = (byte)LucidControlDI.LCDIMode.INACTIVE;
 					break;
 				case LucidControlDI.LCDIMode.REFLECT_VALUE:
-					data[0] = 0x01;
+					data[0] = (byte)LucidControlDI.LCDIMode.REFLECT_VALUE;
 					break;
 				case LucidControlDI.LCDIMode.RISING_EDGE:
-					data[0] = 0x10;
+					data[0] = (byte)LucidControlDI.LCDIMode.RISING_EDGE;
 					break;
 				case LucidControlDI.LCDIMode.FALLING_EDGE:
-					data[0] = 0x11;
+					data[0] = (byte)LucidControlDI.LCDIMode.FALLING_EDGE;
 					break;
 				case LucidControlDI.LCDIMode.COUNT:
-					data[0] = 0x20;
+					data[0] = (byte)LucidControlDI.LCDIMode.COUNT;
 					break;
 			}
 			Cmd cmd = new Cmd();
-			return cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_MODE, (byte)channel, persistent, data);
+			return cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_MODE, channel, persistent, data);
 		}
 
 		/// <summary>
@@ -459,22 +447,22 @@ namespace ixberel
 				throw new System.ArgumentException("Channel out of range");
 			}
 			Cmd cmd = new Cmd();
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_MODE, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_MODE, channel, data);
 			// A failed read, or an unknown code, reports INACTIVE.
 			mode = LucidControlDO.LCDOMode.INACTIVE;
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
 				// Output wire codes: 0x00 inactive, 0x01 reflect, 0x08 on/off, 0x0A cycle.
-				if (data[0] == 0x00)
+				if (data[0] == (byte)LucidControlDO.LCDOMode.INACTIVE)
 					mode = LucidControlDO.LCDOMode.INACTIVE;
 
-				if (data[0] == 0x01)
+				if (data[0] == (byte)LucidControlDO.LCDOMode.REFLECT_VALUE)
 					mode = LucidControlDO.LCDOMode.REFLECT_VALUE;
 
-				if (data[0] == 0x08)
+				if (data[0] == (byte)LucidControlDO.LCDOMode.ON_OFF)
 					mode = LucidControlDO.LCDOMode.ON_OFF;
 
-				if (data[0] == 0x0A)
+				if (data[0] == (byte)LucidControlDO.LCDOMode.CYCLE)
 					mode = LucidControlDO.LCDOMode.CYCLE;
 			}
 
@@ -503,20 +491,20 @@ namespace ixberel
 			switch (mode)
 			{
 				case LucidControlDO.LCDOMode.INACTIVE:
-					data[0] = 0x00;
+					data[0] = (byte)LucidControlDO.LCDOMode.INACTIVE;
 					break;
 				case LucidControlDO.LCDOMode.REFLECT_VALUE:
-					data[0] = 0x01;
+					data[0] = (byte)LucidControlDO.LCDOMode.REFLECT_VALUE;
 					break;
 				case LucidControlDO.LCDOMode.ON_OFF:
-					data[0] = 0x08;
+					data[0] = (byte)LucidControlDO.LCDOMode.ON_OFF;
 					break;
 				case LucidControlDO.LCDOMode.CYCLE:
-					data[0] = 0x0A;
+					data[0] = (byte)LucidControlDO.LCDOMode.CYCLE;
 					break;
 			}
 			Cmd cmd = new Cmd();
-			return cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_MODE, (byte)channel, persistent, data);
+			return cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_MODE, channel, persistent, data);
 		}
 
 		/// <summary>
@@ -540,9 +528,9 @@ namespace ixberel
 			// The no-data SetParam overload is used here, so only address, channel and persistent
 			// flag are passed.
 			if (channel >= this.nrOfDIChannels)
-				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_MODE, (byte)channel, persistent);
+				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_MODE, channel, persistent);
 			else
-				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_MODE, (byte)channel, persistent);
+				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_MODE, channel, persistent);
 			return retVal;
 		}
 
@@ -567,9 +555,9 @@ namespace ixberel
 
 			Cmd cmd = new Cmd();
 			if (channel >= this.nrOfDIChannels)
-				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, (byte)channel, persistent);
+				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, channel, persistent);
 			else
-				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, (byte)channel, persistent);
+				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, channel, persistent);
 
 			return retVal;
 		}
@@ -592,12 +580,12 @@ namespace ixberel
 				throw new System.ArgumentException("Channel out of range");
 			}
 			Cmd cmd = new Cmd();
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, channel, data);
 			// Reported false when the read fails.
 			addCounter = false;
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
-				if ((data[0] & 0x01) != 0x00)
+				if ((data[0] & (byte)LucidControlDI.LCDIFlag.ADD_COUNTER) != 0x00)
 					addCounter = true;
 			}
 			return retVal;
@@ -621,20 +609,20 @@ namespace ixberel
 			}
 			Cmd cmd = new Cmd();
 			// If this read fails, nothing is written and the read status is returned.
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, channel, data);
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
 				// Clears only bit 0x01, then sets it again if requested. For example, flags 0x06
 				// with addCounter true become 0x07, and 0x07 with false becomes 0x06.
-				byte temp = 0x01;
-				temp = (byte)~temp;
-				data[0] &= temp;
+				byte clearMask = (byte)LucidControlDI.LCDIFlag.ADD_COUNTER;
+				clearMask = (byte)~clearMask;
+				data[0] &= clearMask;
 				if (addCounter)
-					data[0] |= 0x01;
+					data[0] |= (byte)LucidControlDI.LCDIFlag.ADD_COUNTER;
 
 				// The whole byte is written back, so any change to the other bits between the read
 				// and this write is overwritten.
-				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, (byte)channel, persistent, data);
+				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, channel, persistent, data);
 			}
 			return retVal;
 		}
@@ -656,12 +644,12 @@ namespace ixberel
 				throw new System.ArgumentException("Channel out of range");
 			}
 			Cmd cmd = new Cmd();
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, channel, data);
 			resetCounterRead = false;
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
 				// Reset-on-read is bit 0x02 of the DI flag byte.
-				if ((data[0] & 0x02) != 0x00)
+				if ((data[0] & (byte)LucidControlDI.LCDIFlag.RESET_COUNTER_READ) != 0x00)
 					resetCounterRead = true;
 			}
 			return retVal;
@@ -687,18 +675,18 @@ namespace ixberel
 			Cmd cmd = new Cmd();
 			// Read-modify-write. The bits 0x01 and 0x04 are preserved, and a failed read skips the
 			// write.
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, channel, data);
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
 				// Mask 0x02 becomes ~0x02 = 0xFD, so only that bit is cleared before it is
 				// optionally set again.
-				byte temp = 0x02;
-				temp = (byte)~temp;
-				data[0] &= temp;
+				byte clearMask = (byte)LucidControlDI.LCDIFlag.RESET_COUNTER_READ;
+				clearMask = (byte)~clearMask;
+				data[0] &= clearMask;
 				if (resetCounterRead)
-					data[0] |= 0x02;
+					data[0] |= (byte)LucidControlDI.LCDIFlag.RESET_COUNTER_READ;
 
-				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, (byte)channel, persistent, data);
+				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, channel, persistent, data);
 			}
 
 			return retVal;
@@ -721,12 +709,12 @@ namespace ixberel
 				throw new System.ArgumentException("Channel out of range");
 			}
 			Cmd cmd = new Cmd();
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, channel, data);
 			inverted = false;
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
 				// Input inversion is bit 0x04.
-				if ((data[0] & 0x04) != 0x00)
+				if ((data[0] & (byte)LucidControlDI.LCDIFlag.INVERTED) != 0x00)
 					inverted = true;
 			}
 			return retVal;
@@ -751,17 +739,17 @@ namespace ixberel
 			}
 			Cmd cmd = new Cmd();
 			// Read-modify-write. A failed read means no write.
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, channel, data);
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
 				// Mask becomes 0xFB. For example, 0x03 with inverted true gives 0x07.
-				byte temp = 0x04;
-				temp = (byte)~temp;
-				data[0] &= temp;
+				byte clearMask = (byte)LucidControlDI.LCDIFlag.INVERTED;
+				clearMask = (byte)~clearMask;
+				data[0] &= clearMask;
 				if (inverted)
-					data[0] |= 0x04;
+					data[0] |= (byte)LucidControlDI.LCDIFlag.INVERTED;
 
-				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, (byte)channel, persistent, data);
+				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_FLAGS, channel, persistent, data);
 			}
 
 			return retVal;
@@ -785,7 +773,7 @@ namespace ixberel
 				throw new System.ArgumentException("Channel out of range");
 			}
 			Cmd cmd = new Cmd();
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_SCAN_TIME, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_SCAN_TIME, channel, data);
 			// Stays 0 when the read fails.
 			scanTime = 0;
 			if (retVal == IoReturn.IO_RETURN_OK)
@@ -816,7 +804,7 @@ namespace ixberel
 			IoReturn retVal;			
 			Cmd cmd = new Cmd();
 			// No value bytes are sent with this overload.
-			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_SCAN_TIME, (byte)channel, persistent);
+			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_SCAN_TIME, channel, persistent);
 			return retVal;
 		}	
 	
@@ -844,7 +832,7 @@ namespace ixberel
 			if (!BitConverter.IsLittleEndian)
 				Array.Reverse(data);
 			Cmd cmd = new Cmd();
-			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_SCAN_TIME, (byte)channel, persistent, data);
+			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_SCAN_TIME, channel, persistent, data);
 			return retVal;
 		}
 
@@ -866,7 +854,7 @@ namespace ixberel
 			}
 			Cmd cmd = new Cmd();
 			// Same 4-byte little-endian layout as the scan time register.
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_COUNT_TIME, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DI_COUNT_TIME, channel, data);
 			countTime = 0;
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
@@ -894,7 +882,7 @@ namespace ixberel
 			}
 			IoReturn retVal;			
 			Cmd cmd = new Cmd();
-			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_COUNT_TIME, (byte)channel, persistent);
+			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_COUNT_TIME, channel, persistent);
 
 			return retVal;
 		}
@@ -921,7 +909,7 @@ namespace ixberel
 			if (!BitConverter.IsLittleEndian)
 				Array.Reverse(data);
 			Cmd cmd = new Cmd();
-			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_COUNT_TIME, (byte)channel, persistent, data);
+			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DI_COUNT_TIME, channel, persistent, data);
 
 			return retVal;
 		}
@@ -944,12 +932,12 @@ namespace ixberel
 				throw new System.ArgumentException("Channel out of range");
 			}
 			Cmd cmd = new Cmd();
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, channel, data);
 			canCancel = false;
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
 				// Can-cancel is bit 0x02 of the DO flag byte.
-				if ((data[0] & 0x02) != 0x00)
+				if ((data[0] & (byte)LucidControlDO.LCDOFlag.CAN_CANCEL) != 0x00)
 					canCancel = true;
 			}
 			return retVal;
@@ -973,17 +961,17 @@ namespace ixberel
 			Cmd cmd = new Cmd();
 			// Read-modify-write. The retrigger and inverted bits are kept, and a failed read skips
 			// the write.
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, channel, data);
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
 				// Mask 0xFD clears only the cancel bit before it is optionally set.
-				byte temp = 0x02;
-				temp = (byte)~temp;
-				data[0] &= temp;
+				byte clearMask = (byte)LucidControlDO.LCDOFlag.CAN_CANCEL;
+				clearMask = (byte)~clearMask;
+				data[0] &= clearMask;
 				if (canCancel)
-					data[0] |= 0x02;
+					data[0] |= (byte)LucidControlDO.LCDOFlag.CAN_CANCEL;
 
-				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, (byte)channel, persistent, data);
+				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, channel, persistent, data);
 			}
 			return retVal;
 		}
@@ -1003,12 +991,12 @@ namespace ixberel
 				throw new System.ArgumentException("Channel out of range");
 			}
 			Cmd cmd = new Cmd();
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, channel, data);
 			canRetrigger = false;
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
 				// Can-retrigger is bit 0x01 of the DO flag byte.
-				if ((data[0] & 0x01) != 0x00)
+				if ((data[0] & (byte)LucidControlDO.LCDOFlag.CAN_RETRIGGER) != 0x00)
 					canRetrigger = true;
 			}
 			return retVal;
@@ -1031,17 +1019,17 @@ namespace ixberel
 			}
 			Cmd cmd = new Cmd();
 			// Read-modify-write. A failed read returns its status with no write.
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, channel, data);
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
 				// Mask 0xFE. For example, 0x06 with canRetrigger true becomes 0x07.
-				byte temp = 0x01;
-				temp = (byte)~temp;
-				data[0] &= temp;
+				byte clearMask = (byte)LucidControlDO.LCDOFlag.CAN_RETRIGGER;
+				clearMask = (byte)~clearMask;
+				data[0] &= clearMask;
 				if (canRetrigger)
-					data[0] |= 0x01;
+					data[0] |= (byte)LucidControlDO.LCDOFlag.CAN_RETRIGGER;
 
-				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, (byte)channel, persistent, data);
+				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, channel, persistent, data);
 			}
 			return retVal;
 		}
@@ -1061,12 +1049,12 @@ namespace ixberel
 				throw new System.ArgumentException("Channel out of range");
 			}
 			Cmd cmd = new Cmd();
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, channel, data);
 			inverted = false;
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
 				// Output inversion is bit 0x04, the same position as for inputs.
-				if ((data[0] & 0x04) != 0x00)
+				if ((data[0] & (byte)LucidControlDO.LCDOFlag.INVERTED) != 0x00)
 					inverted = true;
 			}
 			return retVal;
@@ -1089,17 +1077,17 @@ namespace ixberel
 			}
 			Cmd cmd = new Cmd();
 			// Read-modify-write on the DO flag byte.
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, channel, data);
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
 				// Mask 0xFB keeps the cancel and retrigger bits.
-				byte temp = 0x04;
-				temp = (byte)~temp;
-				data[0] &= temp;
+				byte clearMask = (byte)LucidControlDO.LCDOFlag.INVERTED;
+				clearMask = (byte)~clearMask;
+				data[0] &= clearMask;
 				if (inverted)
-					data[0] |= 0x04;
+					data[0] |= (byte)LucidControlDO.LCDOFlag.INVERTED;
 
-				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, (byte)channel, persistent, data);
+				retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_FLAGS, channel, persistent, data);
 			}
 			return retVal;
 		}
@@ -1122,7 +1110,7 @@ namespace ixberel
 				throw new System.ArgumentException("Channel out of range");
 			}
 			Cmd cmd = new Cmd();
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_CYCLE_TIME, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_CYCLE_TIME, channel, data);
 			cycleTime = 0;
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
@@ -1148,7 +1136,7 @@ namespace ixberel
 			}
 			IoReturn retVal;			
 			Cmd cmd = new Cmd();
-			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_CYCLE_TIME, (byte)channel, persistent);
+			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_CYCLE_TIME, channel, persistent);
 			return retVal;
 		}
 
@@ -1172,7 +1160,7 @@ namespace ixberel
 			if (!BitConverter.IsLittleEndian)
 				Array.Reverse(data);
 			Cmd cmd = new Cmd();
-			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_CYCLE_TIME, (byte)channel, persistent, data);
+			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_CYCLE_TIME, channel, persistent, data);
 			return retVal;
 		}
 
@@ -1194,7 +1182,7 @@ namespace ixberel
 				throw new System.ArgumentException("Channel out of range");
 			}
 			Cmd cmd = new Cmd();
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_DUTY_CYCLE, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_DUTY_CYCLE, channel, data);
 			// Stays 0 on a failed read.
 			dutyCycle = 0;
 			if (retVal == IoReturn.IO_RETURN_OK)
@@ -1222,7 +1210,7 @@ namespace ixberel
 			}
 			IoReturn retVal;			
 			Cmd cmd = new Cmd();
-			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_DUTY_CYCLE, (byte)channel, persistent);
+			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_DUTY_CYCLE, channel, persistent);
 
 			return retVal;
 		}
@@ -1249,7 +1237,7 @@ namespace ixberel
 			if (!BitConverter.IsLittleEndian)
 				Array.Reverse(data);
 			Cmd cmd = new Cmd();
-			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_DUTY_CYCLE, (byte)channel, persistent, data);
+			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_DUTY_CYCLE, channel, persistent, data);
 			return retVal;
 		}
 
@@ -1271,7 +1259,7 @@ namespace ixberel
 				throw new System.ArgumentException("Channel out of range");
 			}
 			Cmd cmd = new Cmd();
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_ON_HOLD, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_ON_HOLD, channel, data);
 			onHold = 0;
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
@@ -1298,7 +1286,7 @@ namespace ixberel
 			}
 			IoReturn retVal;			
 			Cmd cmd = new Cmd();
-			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_ON_HOLD, (byte)channel, persistent);
+			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_ON_HOLD, channel, persistent);
 			return retVal;
 		}
 
@@ -1324,7 +1312,7 @@ namespace ixberel
 			if (!BitConverter.IsLittleEndian)
 				Array.Reverse(data);
 			Cmd cmd = new Cmd();
-			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_ON_HOLD, (byte)channel, persistent, data);
+			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_ON_HOLD, channel, persistent, data);
 			return retVal;
 		}
 
@@ -1346,7 +1334,7 @@ namespace ixberel
 				throw new System.ArgumentException("Channel out of range");
 			}
 			Cmd cmd = new Cmd();
-			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_ON_DELAY, (byte)channel, data);
+			retVal = cmd.GetParam(this.com, (ushort)LCDIDOParamAddress.DO_ON_DELAY, channel, data);
 			onDelay = 0;
 			if (retVal == IoReturn.IO_RETURN_OK)
 			{
@@ -1373,7 +1361,7 @@ namespace ixberel
 			}
 			IoReturn retVal;			
 			Cmd cmd = new Cmd();
-			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_ON_DELAY, (byte)channel, persistent);
+			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_ON_DELAY, channel, persistent);
 			return retVal;
 		}
 
@@ -1399,7 +1387,7 @@ namespace ixberel
 			if (!BitConverter.IsLittleEndian)
 				Array.Reverse(data);
 			Cmd cmd = new Cmd();
-			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_ON_DELAY, (byte)channel, persistent, data);
+			retVal = cmd.SetParam(this.com, (ushort)LCDIDOParamAddress.DO_ON_DELAY, channel, persistent, data);
 			return retVal;
 		}
 

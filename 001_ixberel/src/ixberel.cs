@@ -303,7 +303,6 @@ namespace ixberel
             Int32 i;
             Int32 j = 0;
             UInt32 channelMask = 0;
-            IoReturn retVal;
             byte channelMaskLower = 0;
             byte channelMaskHigher = 0;
                       
@@ -385,17 +384,17 @@ namespace ixberel
         {
             IoReturn retVal;
             byte[] pAddressBytes = new byte[2];
-            byte  txP1 = 1;
+            byte  txP2 = 1;
 
             if (persistent == true)
             {
                 // Bit 7 of p2 marks the write as persistent, in both SetParam forms.
-                txP1 |= 0x80;
+                txP2 |= 0x80;
             }
             pAddressBytes = BitConverter.GetBytes(pAddress);
             if (BitConverter.IsLittleEndian == false)
                 Array.Reverse(pAddressBytes);
-            this.txCmd = new TxCmd(com, Opc.OPC_SETPARAM, channel, txP1, pAddressBytes);
+            this.txCmd = new TxCmd(com, Opc.OPC_SETPARAM, channel, txP2, pAddressBytes);
             this.txCmd.Transmit();
             this.rxCmd = new RxCmd(com);
             this.rxCmd.Receive();
@@ -409,18 +408,18 @@ namespace ixberel
             // Payload layout: the 2-byte little-endian address, then the parameter bytes.
             byte[] txData  = new byte[data.Length + 2];
             byte[] pAddressBytes = new byte[2];
-            byte txP1 = 0;
+            byte txP2 = 0;
                         
             if (persistent == true)
             {
-                txP1 |= 0x80;
+                txP2 |= 0x80;
             }
             pAddressBytes = BitConverter.GetBytes(pAddress);
             if (BitConverter.IsLittleEndian == false)
                 Array.Reverse(pAddressBytes);
             Array.Copy(pAddressBytes, 0, txData, 0, 2);
             Array.Copy(data, 0, txData, 2, data.Length);
-            this.txCmd = new TxCmd(com, Opc.OPC_SETPARAM, channel, txP1, txData);
+            this.txCmd = new TxCmd(com, Opc.OPC_SETPARAM, channel, txP2, txData);
             this.txCmd.Transmit();
             this.rxCmd = new RxCmd(com);
             this.rxCmd.Receive();
@@ -503,8 +502,7 @@ namespace ixberel
             this.txCmd.Transmit();
             this.rxCmd = new RxCmd(com);
             this.rxCmd.Receive();
-            IoReturn retVal = this.rxCmd.GetStatusCode();
-            return retVal;
+            return this.rxCmd.GetStatusCode();
         }
     }
 
@@ -581,7 +579,7 @@ namespace ixberel
 
         
         /// <summary>
-        /// These values match the numbers tested in GetDeviceClassName. Keep the two in step.
+        /// GetDeviceClassName tests the class code read by Identify against these values.
         /// </summary>
         public enum DeviceClass
         {            
@@ -639,7 +637,7 @@ namespace ixberel
             // Identify.
             if (this.id.validData == true)
             {
-                return (Int32)this.id.revisionFw;
+                return this.id.revisionFw;
             }
             else
             {
@@ -651,7 +649,7 @@ namespace ixberel
         {
             if (this.id.validData == true)
             {
-                return (Int16)this.id.revisionHw;
+                return this.id.revisionHw;
             }
             else
             {
@@ -687,25 +685,25 @@ namespace ixberel
         {
             if (this.id.validData == true)
             {
-                if (this.id.deviceClass == (UInt16)0)
+                if (this.id.deviceClass == (UInt16)DeviceClass.DI4)
                     return _descDI4;
-                else if (this.id.deviceClass == (UInt16)0x10)
+                else if (this.id.deviceClass == (UInt16)DeviceClass.DI8)
                     return _descDI8;
-                else if (this.id.deviceClass == (UInt16)0x100)
+                else if (this.id.deviceClass == (UInt16)DeviceClass.AI4)
                     return _descAI4;
-                else if (this.id.deviceClass == (UInt16)0x110)
+                else if (this.id.deviceClass == (UInt16)DeviceClass.AI8)
                     return _descAI8;
-                else if (this.id.deviceClass == (UInt16)0xA00)
+                else if (this.id.deviceClass == (UInt16)DeviceClass.RI4)
                     return _descRI4;
-                else if (this.id.deviceClass == (UInt16)0xA10)
+                else if (this.id.deviceClass == (UInt16)DeviceClass.RI8)
                     return _descRI8;
-                else if (this.id.deviceClass == (UInt16)0x1000)
+                else if (this.id.deviceClass == (UInt16)DeviceClass.DO4)
                     return _descDO4;
-                else if (this.id.deviceClass == (UInt16)0x1010)
+                else if (this.id.deviceClass == (UInt16)DeviceClass.DO8)
                     return _descDO8;
-                else if (this.id.deviceClass == (UInt16)0x1100)
+                else if (this.id.deviceClass == (UInt16)DeviceClass.AO4)
                     return _descAO4;
-                else if (this.id.deviceClass == (UInt16)0x4000)
+                else if (this.id.deviceClass == (UInt16)DeviceClass.DI4DO4)
                     return _descDI4DO4;
                 else return "Device Class invalid";
             }
@@ -793,7 +791,7 @@ namespace ixberel
             signalCommand = false;
             if (retVal == IoReturn.IO_RETURN_OK)
             {                
-                if ((flags[0] & 1) != 0)
+                if ((flags[0] & (byte)LCGeneralFlag.SIGNAL_COMMAND) != 0)
                     signalCommand = true;
             }
             return retVal;
@@ -918,9 +916,9 @@ namespace ixberel
         public IoReturn InternGetParamTempCalibPoint(out UInt16 calibPoint)
         {
             IoReturn retVal;
-            byte[] txData = new byte[2];
+            byte[] rxData = new byte[2];
             Cmd c = new Cmd();
-            retVal = c.GetParam(this.com, (UInt16)LCGeneralParamAddress.TEMP_CALIB_POINT, 0, txData);
+            retVal = c.GetParam(this.com, (UInt16)LCGeneralParamAddress.TEMP_CALIB_POINT, 0, rxData);
 
             calibPoint = 0; // initializing calibPoint
             if (retVal == IoReturn.IO_RETURN_OK)
@@ -928,8 +926,8 @@ namespace ixberel
                 // The parameter is stored little-endian, so bytes are reversed only on big-endian
                 // hosts.
                 if (BitConverter.IsLittleEndian == false)
-                    Array.Reverse(txData);
-                calibPoint = BitConverter.ToUInt16(txData, 0);
+                    Array.Reverse(rxData);
+                calibPoint = BitConverter.ToUInt16(rxData, 0);
             }
             return retVal;                       
         }
@@ -957,16 +955,16 @@ namespace ixberel
         public IoReturn InternGetParamTempCoefficient0(out Int16 coeff)
         {
             IoReturn retVal;
-            byte[] txData = new byte[2];
+            byte[] rxData = new byte[2];
             Cmd c = new Cmd();
-            retVal = c.GetParam(this.com, (UInt16)LCGeneralParamAddress.TEMP_COEFF_0, 0, txData);
+            retVal = c.GetParam(this.com, (UInt16)LCGeneralParamAddress.TEMP_COEFF_0, 0, rxData);
             
             coeff = 0;
             if (retVal == IoReturn.IO_RETURN_OK)
             {
                 if (BitConverter.IsLittleEndian == false)
-                    Array.Reverse(txData);
-                coeff = BitConverter.ToInt16(txData, 0);
+                    Array.Reverse(rxData);
+                coeff = BitConverter.ToInt16(rxData, 0);
             }
             return retVal;
         }
@@ -994,16 +992,16 @@ namespace ixberel
         public IoReturn InternGetParamTempCoefficient1(out Int16 coeff)
         {
             IoReturn retVal;
-            byte[] txData = new byte[2];
+            byte[] rxData = new byte[2];
             Cmd c = new Cmd();
-            retVal = c.GetParam(this.com, (UInt16)LCGeneralParamAddress.TEMP_COEFF_1, 0, txData);
+            retVal = c.GetParam(this.com, (UInt16)LCGeneralParamAddress.TEMP_COEFF_1, 0, rxData);
 
             coeff = 0;
             if (retVal == IoReturn.IO_RETURN_OK)
             {
                 if (BitConverter.IsLittleEndian == false)
-                    Array.Reverse(txData);
-                coeff = BitConverter.ToInt16(txData, 0);
+                    Array.Reverse(rxData);
+                coeff = BitConverter.ToInt16(rxData, 0);
             }
             return retVal;
         }
@@ -1030,16 +1028,16 @@ namespace ixberel
         public IoReturn InternGetParamSysTemp(out UInt16 sysTemp)
         {
             IoReturn retVal;
-            byte[] txData = new byte[2];
+            byte[] rxData = new byte[2];
             Cmd c = new Cmd();
-            retVal = c.GetParam(this.com, (UInt16)LCGeneralParamAddress.SYS_TEMP, 0, txData);
+            retVal = c.GetParam(this.com, (UInt16)LCGeneralParamAddress.SYS_TEMP, 0, rxData);
 
             sysTemp = 0;
             if (retVal == IoReturn.IO_RETURN_OK)
             {
                 if (BitConverter.IsLittleEndian == false)
-                    Array.Reverse(txData);
-                sysTemp = BitConverter.ToUInt16(txData, 0);
+                    Array.Reverse(rxData);
+                sysTemp = BitConverter.ToUInt16(rxData, 0);
             }
             return retVal;
         }     
