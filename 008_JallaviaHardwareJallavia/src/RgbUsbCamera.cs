@@ -196,8 +196,8 @@ public class RgbUsbCamera : Camera
                 TakePicture();
                 // Emits one callback per frame row; it stops at the end of the frame, on a stop
                 // request, or when the callback returns false.
-                int cols = Frame!.Rows;
-                for (var i = 0; i < cols && !ShouldStopCapture; i++) {
+                int rows = Frame!.Rows;
+                for (var i = 0; i < rows && !ShouldStopCapture; i++) {
                     if (!callback.OnFrame(DataFromMat(i),
                                           PrecisionTime.UtcTicks,
                                           FrameNumber)) {
