@@ -232,16 +232,16 @@ public class RgbUsbCamera : Camera
             long step = frame.Step();
             var ptr = (byte*) frame.Data;
             // Points at the ROI start column of the row, e.g. column 10 of "10-640".
-            byte* p = ptr + (row * step) + _startOffset * sizeof(Vec3b);
+            byte* rowStart = ptr + (row * step) + _startOffset * sizeof(Vec3b);
             fixed (byte* res = _result.Data) {
                 for (var i = 0; i < _effectiveWidth; i++) {
                     // Pixels are 3-byte BGR and are written band-sequentially: each channel goes
                     // into its own plane, with one of every two bytes written per pixel.
-                    Vec3b* middle = (Vec3b*) (p + i * sizeof(Vec3b));
+                    Vec3b* pixel = (Vec3b*) (rowStart + i * sizeof(Vec3b));
                     int pos = i * _dataSize;
-                    res[pos] = middle->Item0;
-                    *(res + _dataWidth + pos) = middle->Item1;
-                    *(res + 2 * _dataWidth + pos) = middle->Item2;
+                    res[pos] = pixel->Item0;
+                    *(res + _dataWidth + pos) = pixel->Item1;
+                    *(res + 2 * _dataWidth + pos) = pixel->Item2;
                 }
             }
         }
