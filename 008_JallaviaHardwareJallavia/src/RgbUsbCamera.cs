@@ -32,7 +32,7 @@ public class RgbUsbCamera : Camera
     private int _currentIndex;
     private int _endIndex;
     private string _cameraType = "";
-    private int _startFrame;
+    private int _startRow;
     private RateKeeper? _snapshotRateKeeper;
     private CameraReader? _cameraReader;
     private static string[] _availableCameras = null!;
@@ -160,14 +160,14 @@ public class RgbUsbCamera : Camera
         if (_modeOfOperation == CameraCaptureType.Linescan) {
             // Linescan emits the middle row; _endIndex is the number of emitted lines per camera
             // frame, e.g. 100 fps over a 30 fps camera gives 4.
-            _startFrame = Frame!.Rows / 2;
+            _startRow = Frame!.Rows / 2;
             _endIndex = (int) Math.Ceiling(RateKeeper.Fps / _camera!.Fps);
         }
         else {
             // Snapshot mode spreads the line rate over whole frames, e.g. 100 fps over 480 rows is
             // about 0.21 snapshots per second.
             _snapshotRateKeeper = new RateKeeper(RateKeeper.Fps / Frame!.Rows, true);
-            _startFrame = 0;
+            _startRow = 0;
             _endIndex = Frame.Rows;
         }
 
@@ -187,8 +187,8 @@ public class RgbUsbCamera : Camera
                     TakePicture();
                 }
 
-                // In linescan, each line is the middle row _startFrame of the current frame.
-                callback.OnFrame(DataFromMat(_startFrame), PrecisionTime.UtcTicks,
+                // In linescan, each line is the middle row _startRow of the current frame.
+                callback.OnFrame(DataFromMat(_startRow), PrecisionTime.UtcTicks,
                                                  FrameNumber++);
             }
             else {
