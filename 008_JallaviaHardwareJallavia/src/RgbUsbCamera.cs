@@ -13,7 +13,7 @@ namespace Jallavia.Hardware.Jallavia;
 /// </summary>
 public class RgbUsbCamera : Camera
 {
-    private readonly int _dataSize = 2;
+    private readonly int _dataSize = (int) DataSize.B16;
 
     private bool _isDisposed;
 
@@ -255,7 +255,7 @@ public class RgbUsbCamera : Camera
             // Gets a new frame only while lit; in dark and white states Frame returns the
             // synthetic references, so the frame is left unchanged. The ring slot is copied, as the
             // reader overwrites it while the rows are still being sent.
-            _cameraReader!.Get().CopyTo(_dataFrame!);
+            _cameraReader.Get().CopyTo(_dataFrame!);
         }
 
         _currentIndex = 0;
