@@ -76,7 +76,7 @@ public class CDA3000 : BaseConveyor
         // the frequency is still sent.
         var xh011 = Send(_writeXH011, 11, ConvertToFrequency(Math.Abs(velocity)));
         // Exceptions from this read, including timeouts, propagate out of RunBelt.
-        Read(0); //clearing
+        Read(MotorFrequencyIndex); //clearing
         Logger.Debug("Send: " + xh011);
     }
 
