@@ -119,12 +119,12 @@ public class CDA3000 : BaseConveyor
         ReadSIOFX();
         serialPort.Write(_requestXH, 0, _requestXH.Length);
         
-        var readExactly = ReadExactly(97);
-        var s = Encoding.ASCII.GetString(readExactly);
+        var response = ReadExactly(97);
+        var responseText = Encoding.ASCII.GetString(response);
         const int start = 15;
         const int byteSize = 8;
 
-        string subStringToParse = s.Substring(start, byteSize); //Gets the data from the short response
+        string subStringToParse = responseText.Substring(start, byteSize); //Gets the data from the short response
         
         if (subStringToParse.Length % byteSize != 0)
             throw new Exception("The returned response was of an invalid length: " + subStringToParse.Length + " vs " + byteSize);
