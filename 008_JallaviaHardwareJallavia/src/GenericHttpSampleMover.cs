@@ -99,8 +99,7 @@ public class GenericHttpSampleMover : MotorDriver
     private StringContent SerializeContent(CommandData data)
     {
         var json = JsonSerializer.Serialize(data, _options);
-        StringContent httpContent = new StringContent(json, Encoding.UTF8, "application/json");
-        return httpContent;
+        return new StringContent(json, Encoding.UTF8, "application/json");
     }
 
     public override void Initialize(CommandArgs arguments)
