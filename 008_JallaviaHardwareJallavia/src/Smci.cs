@@ -259,7 +259,7 @@ public abstract class Smci : MotorDriver
         }
         // A port is required; baud rate defaults to 115200 and address to 1 when they are not
         // given.
-        SerialPort = serialPort!;
+        SerialPort = serialPort;
 
         var baudRate = arguments.GetValue("BaudRate", -1);
         BaudRate = baudRate == -1 ? 115200 : baudRate;
