@@ -21,8 +21,8 @@ public class IxvaniaInspectorHeightMotor : Smci
         this.Motor.SelectedPort = $"COM{this.SerialPort}";
         this.Motor.Baudrate = this.BaudRate;
         this.Motor.MotorAddresse = this.MotorAddress;
-        this.Motor.SetPositionType(1);
-        this.Motor.SetRampType(1);
+        this.Motor.SetPositionType((int) PositionType.Relative);
+        this.Motor.SetRampType((int) RampType.Sinusoidal);
         this.Motor.SetRamp(10);
         this.Motor.SetJerk(1);
         this.Motor.SetBrakeRamp(10);

@@ -17,12 +17,12 @@ public class IxvaniaInspectorWhiteRefMotor : Smci
         // Clears earlier controller settings so only the values below apply; a failed step-mode
         // change aborts initialization.
         Motor.ResetAllSettings();
-        Motor.SetPositionType(1);
+        Motor.SetPositionType((int) PositionType.Relative);
         if (!Motor.SetStepMode(1))
         {
             throw new Exception("SMCI error: Setting StepMode.");
         }
-        Motor.SetRampType(0);
+        Motor.SetRampType((int) RampType.Trapezoidal);
         Motor.SetRamp(25);
         Motor.SetJerk(1);
         Motor.SetBrakeRamp(0);
