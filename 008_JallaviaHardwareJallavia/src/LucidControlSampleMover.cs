@@ -94,7 +94,7 @@ public class LucidControlSampleMover : BaseConveyor
 
         if (dev.Identify(0) == IoReturn.IO_RETURN_OK)
         {
-            _isCurrent = dev.GetDeviceTypeGeneral() is 0x1100 or 0x1101;
+            _isCurrent = dev.GetDeviceTypeGeneral() is (ushort) LucidControlAO.DeviceType.AO_0_20MA or (ushort) LucidControlAO.DeviceType.AO_4_20MA;
 
             Logger.Trace($"DEVICE CLASS:     {dev.GetDeviceClassName()}");
             if (dev is LucidControlAO lucidControlAo)
