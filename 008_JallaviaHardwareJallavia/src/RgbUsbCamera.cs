@@ -13,7 +13,7 @@ namespace Jallavia.Hardware.Jallavia;
 /// </summary>
 public class RgbUsbCamera : Camera
 {
-    private readonly int _dataSize = 2;
+    private readonly int _dataSize = (int) DataSize.B16;
 
     private bool _isDisposed;
 
@@ -32,7 +32,7 @@ public class RgbUsbCamera : Camera
     private int _currentIndex;
     private int _endIndex;
     private string _cameraType = "";
-    private int _startFrame;
+    private int _startRow;
     private RateKeeper? _snapshotRateKeeper;
     private CameraReader? _cameraReader;
     private static string[] _availableCameras = null!;
@@ -160,14 +160,14 @@ public class RgbUsbCamera : Camera
         if (_modeOfOperation == CameraCaptureType.Linescan) {
             // Linescan emits the middle row; _endIndex is the number of emitted lines per camera
             // frame, e.g. 100 fps over a 30 fps camera gives 4.
-            _startFrame = Frame!.Rows / 2;
+            _startRow = Frame!.Rows / 2;
             _endIndex = (int) Math.Ceiling(RateKeeper.Fps / _camera!.Fps);
         }
         else {
             // Snapshot mode spreads the line rate over whole frames, e.g. 100 fps over 480 rows is
             // about 0.21 snapshots per second.
             _snapshotRateKeeper = new RateKeeper(RateKeeper.Fps / Frame!.Rows, true);
-            _startFrame = 0;
+            _startRow = 0;
             _endIndex = Frame.Rows;
         }
 
@@ -187,8 +187,8 @@ public class RgbUsbCamera : Camera
                     TakePicture();
                 }
 
-                // In linescan, each line is the middle row _startFrame of the current frame.
-                callback.OnFrame(DataFromMat(_startFrame), PrecisionTime.UtcTicks,
+                // In linescan, each line is the middle row _startRow of the current frame.
+                callback.OnFrame(DataFromMat(_startRow), PrecisionTime.UtcTicks,
                                                  FrameNumber++);
             }
             else {
@@ -196,8 +196,8 @@ public class RgbUsbCamera : Camera
                 TakePicture();
                 // Emits one callback per frame row; it stops at the end of the frame, on a stop
                 // request, or when the callback returns false.
-                int cols = Frame!.Rows;
-                for (var i = 0; i < cols && !ShouldStopCapture; i++) {
+                int rows = Frame!.Rows;
+                for (var i = 0; i < rows && !ShouldStopCapture; i++) {
                     if (!callback.OnFrame(DataFromMat(i),
                                           PrecisionTime.UtcTicks,
                                           FrameNumber)) {
@@ -232,16 +232,16 @@ public class RgbUsbCamera : Camera
             long step = frame.Step();
             var ptr = (byte*) frame.Data;
             // Points at the ROI start column of the row, e.g. column 10 of "10-640".
-            byte* p = ptr + (row * step) + _startOffset * sizeof(Vec3b);
+            byte* rowStart = ptr + (row * step) + _startOffset * sizeof(Vec3b);
             fixed (byte* res = _result.Data) {
                 for (var i = 0; i < _effectiveWidth; i++) {
                     // Pixels are 3-byte BGR and are written band-sequentially: each channel goes
                     // into its own plane, with one of every two bytes written per pixel.
-                    Vec3b* middle = (Vec3b*) (p + i * sizeof(Vec3b));
+                    Vec3b* pixel = (Vec3b*) (rowStart + i * sizeof(Vec3b));
                     int pos = i * _dataSize;
-                    res[pos] = middle->Item0;
-                    *(res + _dataWidth + pos) = middle->Item1;
-                    *(res + 2 * _dataWidth + pos) = middle->Item2;
+                    res[pos] = pixel->Item0;
+                    *(res + _dataWidth + pos) = pixel->Item1;
+                    *(res + 2 * _dataWidth + pos) = pixel->Item2;
                 }
             }
         }
@@ -255,7 +255,7 @@ public class RgbUsbCamera : Camera
             // Gets a new frame only while lit; in dark and white states Frame returns the
             // synthetic references, so the frame is left unchanged. The ring slot is copied, as the
             // reader overwrites it while the rows are still being sent.
-            _cameraReader!.Get().CopyTo(_dataFrame!);
+            _cameraReader.Get().CopyTo(_dataFrame!);
         }
 
         _currentIndex = 0;
