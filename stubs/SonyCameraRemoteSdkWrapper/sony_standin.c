@@ -1,8 +1,8 @@
-// Stand-in for the native camera remote wrapper library (libSonyCameraRemoteSdkWrapper.so) that 006_Sony calls
+// Stand-in for the native camera remote wrapper library (libSonyCameraRemoteSdkWrapper.so) that Sony calls
 // through RawSonySdk: one or more simulated cameras with a property table, live-view setting, shutter and settings
 // file. Written from the calls in 006 only. Cameras come from SONY_STANDIN_CAMERAS ("id|model|connection;..."), the
 // reported SDK version from SONY_STANDIN_VERSION. Callbacks run on the calling thread before the call returns.
-// Numbers of errors, property codes and setting keys match 006_Sony/src/Sony/SCRSDK.Codes.cs.
+// Numbers of errors, property codes and setting keys match Sony/src/Sony/SCRSDK.Codes.cs.
 #include <stdint.h>
 #include <stdio.h>
 #include <stdlib.h>
