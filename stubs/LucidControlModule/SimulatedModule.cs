@@ -1,5 +1,5 @@
 // Stand-in for a LucidControl USB/TCP I/O module (classes DI4, DI8, DO4, DO8, AI4, AI8, AO4, RI4, RI8, DI4DO4): it
-// answers the module's binary request/reply protocol, as 001_ixberel speaks it, over TCP on 127.0.0.1 and over a
+// answers the module's binary request/reply protocol, as ixberel speaks it, over TCP on 127.0.0.1 and over a
 // pseudo-terminal reached through a "COMn" link. Outputs and parameters keep what was written and are read back
 // re-encoded in the requested value type; inputs are values set by the start command or a test. A faulty module
 // answers every request with an execution error.
